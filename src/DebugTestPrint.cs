@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PRIBEVIA
+{
+    public class DebugTestPrint : MonoBehaviour
+    {
+        public DebugTestPrint()
+        {
+        }
+    }
+}
