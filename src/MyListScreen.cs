@@ -194,7 +194,7 @@ namespace PRIBEVIA
 
         public void OnOpenListButtonClicked()
         {
-            listOverlay.SetType(ListOverlay.ListType.GestureLists);
+            listOverlay.SetType((int)ListOverlay.ListOverlayType.GestureList);
             menuOverlay.OpenMenuButtonPressed();
             menuOverlay.ShowContent(1);
         }

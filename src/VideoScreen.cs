@@ -291,8 +291,8 @@ namespace PRIBEVIA
 			}
 
 			menuScreen.OpenMenuButtonPressed();
-			listOverlay.SetType(ListOverlay.ListType.AfterAddGesture);
-			menuScreen.ShowContent(MenuOverlayScreen.ContentType.List);
+			listOverlay.SetType((int)ListOverlay.ListOverlayType.AddGestureToList);
+			menuScreen.ShowContent((int)MenuOverlayContent.ContentType.ListOverlay);
 
 			listOverlay.OpenedAsAddGesture(CurrentGesture, previewImage.IsZoom, ListOverlay.ListOverlayType.AddGestureToList);
 		}

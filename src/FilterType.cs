@@ -1,0 +1,9 @@
+namespace PRIBEVIA
+{
+    public enum FilterType
+    {
+        AllInfos,
+        OnlyText,
+        GestureOnly
+    }
+}

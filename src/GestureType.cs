@@ -1,0 +1,11 @@
+namespace PRIBEVIA
+{
+    public enum GestureType
+    {
+        Default,
+        Sentence,
+        Complex,
+        Synonym,
+        CompositionSpecial
+    }
+}

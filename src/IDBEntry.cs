@@ -1,0 +1,9 @@
+namespace PRIBEVIA
+{
+    public interface IDBEntry
+    {
+        bool Valid { get; }
+
+        void RemoveWhitespaces();
+    }
+}

@@ -1,0 +1,9 @@
+namespace TenEyes.Models
+{
+    /// <summary>
+    /// Marks the data a grid cell shows.
+    /// </summary>
+    public interface ICellData
+    {
+    }
+}

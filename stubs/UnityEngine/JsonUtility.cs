@@ -1,0 +1,18 @@
+// Stand-in for Unity's JsonUtility, handing on to Json.NET.
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        public static string ToJson(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+
+        public static T FromJson<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+    }
+}
