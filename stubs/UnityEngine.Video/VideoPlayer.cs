@@ -1,19 +1,10 @@
 // Stand-in for Unity's VideoPlayer: a device without picture whose time runs with the frame
 // clock and stops at the end of the clip.
-using System.Collections.Generic;
-
 namespace UnityEngine.Video
 {
     public class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
-
-        private static readonly List<VideoPlayer> playing = new List<VideoPlayer>();
-
-        static VideoPlayer()
-        {
-            Player.BusyChecks.Add(() => playing.Exists(p => p.isActiveAndEnabled));
-        }
 
         [SerializeField] private VideoClip m_Clip;
         [SerializeField] private float m_PlaybackSpeed = 1f;
@@ -50,10 +41,6 @@ namespace UnityEngine.Video
             }
             isPlaying = true;
             isPaused = false;
-            if (!playing.Contains(this))
-            {
-                playing.Add(this);
-            }
         }
 
         public void Pause()
@@ -62,7 +49,6 @@ namespace UnityEngine.Video
             {
                 isPlaying = false;
                 isPaused = true;
-                playing.Remove(this);
             }
         }
 
@@ -71,7 +57,6 @@ namespace UnityEngine.Video
             isPlaying = false;
             isPaused = false;
             time = 0;
-            playing.Remove(this);
         }
 
         private void Update()
@@ -86,11 +71,6 @@ namespace UnityEngine.Video
                 Stop();
                 loopPointReached?.Invoke(this);
             }
-        }
-
-        private void OnDisable()
-        {
-            playing.Remove(this);
         }
     }
 }

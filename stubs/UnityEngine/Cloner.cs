@@ -64,7 +64,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField))))
+                    if (field.IsInitOnly || (field.Attributes & FieldAttributes.NotSerialized) != 0 || !(field.IsPublic || field.IsDefined(typeof(SerializeField))))
                     {
                         continue;
                     }
@@ -101,7 +101,7 @@ namespace UnityEngine
                     return listCopy;
             }
             Type type = value.GetType();
-            if (type.IsClass && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type))
+            if (type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type))
             {
                 object copy = Activator.CreateInstance(type, true);
                 CopyFields(value, copy, copies);
