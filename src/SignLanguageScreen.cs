@@ -32,6 +32,7 @@ namespace PRIBEVIA
             // meanwhile forced a refresh.
             if (!Singleton<CoreData>.Instance.ScreenHandler.LastGoBack || forceRefresh)
             {
+                categoryGestureScrollView.gameObject.SetActive(true);
                 categoryGestureScrollView.RefreshUI();
             }
             forceRefresh = false;
