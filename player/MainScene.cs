@@ -224,7 +224,9 @@ namespace PRIBEVIA.Player
         private static T GridView<T>(T view, Transform gridParent, InfiniteCell cellPrefab, VideoScreen video, AlphabetSelector letters) where T : GestureScrollView
         {
             ScrollRect scroll = Node<ScrollRect>("Grid", gridParent, true, 900, 700);
-            scroll.content = (RectTransform)Node("Content", scroll.transform, true, 900, 0).transform;
+            scroll.content = (RectTransform)Node("Content", scroll.transform).transform;
+            scroll.content.anchorMin = new Vector2(0, 1);
+            scroll.content.anchorMax = new Vector2(1, 1);
             VerticalGridInfiniteScrollView grid = scroll.gameObject.AddComponent<VerticalGridInfiniteScrollView>();
             grid.scrollRect = scroll;
             grid.cellPrefab = cellPrefab;
