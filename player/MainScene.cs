@@ -264,18 +264,17 @@ namespace PRIBEVIA.Player
             GridView(signView, signView.transform, signCell, video, Letters(signView.transform, prefabs));
 
             CategoryScrollView categories = Node<CategoryScrollView>("Categories", screen.transform);
-            Transform categoryPanel = Node("CategoryPanel", categories.transform).transform;
-            GridView(categories, categoryPanel, prefabs.CategoryCell, null, null);
+            GridView(categories, categories.transform, prefabs.CategoryCell, null, null);
             Set(categories,
                 ("barrierFree", barrierFree),
                 ("filterButtonParent", all.transform.parent.gameObject),
                 ("filterButtonAll", all),
-                ("categoryPanel", categoryPanel.gameObject),
+                ("categoryPanel", categories.gameObject),
                 ("gestureScrollView", signView),
-                ("generalHeader", Text("Header", categories.transform, barrierFree ? "METACOM Kategorien" : "Kategorien").gameObject),
-                ("singleHeaderText", Text("Title", categories.transform)),
+                ("generalHeader", Text("Header", screen.transform, barrierFree ? "METACOM Kategorien" : "Kategorien").gameObject),
+                ("singleHeaderText", Text("Title", screen.transform)),
                 ("addAllGesturesCategory", allGesturesTile));
-            Button("Back", categories.transform, "Zurück", categories.GoBack);
+            Button("Back", screen.transform, "Zurück", categories.GoBack);
 
             Set(screen,
                 ("filterButtonAll", all),

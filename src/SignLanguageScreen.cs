@@ -32,7 +32,6 @@ namespace PRIBEVIA
             // meanwhile forced a refresh.
             if (!Singleton<CoreData>.Instance.ScreenHandler.LastGoBack || forceRefresh)
             {
-                categoryGestureScrollView.gameObject.SetActive(true);
                 categoryGestureScrollView.RefreshUI();
             }
             forceRefresh = false;

@@ -10,7 +10,7 @@ namespace PRIBEVIA.Tests
 {
     public class BrowsingTests
     {
-        private const string CategoryGrid = "Categories/CategoryPanel/Grid/Content";
+        private const string CategoryGrid = "Categories/Grid/Content";
         private const string SignGrid = "Signs/Grid/Content";
 
         [Fact]
@@ -24,13 +24,13 @@ namespace PRIBEVIA.Tests
             Assert.Equal(new[] { "Haustiere" }, app.Cells(CategoryGrid));
             app.Run("tap " + CategoryGrid + "/Haustiere");
             Assert.Equal(new[] { "Hund", "Katze" }, app.Cells(SignGrid));
-            Assert.False(app.Shown("Categories/CategoryPanel"));
+            Assert.False(app.Shown("SignLanguageScreen/Categories"));
 
-            app.Run("tap Categories/Back");
+            app.Run("tap SignLanguageScreen/Back");
             Assert.Equal(new[] { "Haustiere" }, app.Cells(CategoryGrid));
-            app.Run("tap Categories/Back");
+            app.Run("tap SignLanguageScreen/Back");
             Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, app.Cells(CategoryGrid));
-            app.Run("tap Categories/Back");
+            app.Run("tap SignLanguageScreen/Back");
             Assert.True(app.Shown("StartScreen"));
         }
 
@@ -39,7 +39,7 @@ namespace PRIBEVIA.Tests
         {
             AppSession app = AppSession.Warm();
             app.Run("tap StartScreen/SignButton");
-            VerticalGridInfiniteScrollView grid = app.Get<VerticalGridInfiniteScrollView>("Categories/CategoryPanel/Grid");
+            VerticalGridInfiniteScrollView grid = app.Get<VerticalGridInfiniteScrollView>("Categories/Grid");
             Assert.Equal(3, grid.columeCount);
 
             app.Run("tap Categories/ZoomPlus");

@@ -73,8 +73,8 @@ namespace PRIBEVIA.Tests
             AppSession app = WithList("Schule");
             app.Run("tap MenuButton");
             app.Run("tap Navigation/Signs");
-            app.Run("tap Categories/CategoryPanel/Grid/Content/Tiere");
-            app.Run("tap Categories/CategoryPanel/Grid/Content/Haustiere");
+            app.Run("tap Categories/Grid/Content/Tiere");
+            app.Run("tap Categories/Grid/Content/Haustiere");
             app.Run("tap Signs/Grid/Content/Hund");
             app.Run("tap VideoScreenSignLanguage/FooterPaused/AddToList");
             app.Run("tap Lists/Entries/Schule/Label");

@@ -16,7 +16,7 @@ namespace PRIBEVIA.Tests
         {
             AppSession app = AppSession.Warm();
             app.Run("tap StartScreen/SignButton");
-            app.Run("tap Categories/CategoryPanel/Grid/Content/" + category);
+            app.Run("tap Categories/Grid/Content/" + category);
             app.Run("tap Signs/Grid/Content/" + sign);
             return app;
         }

@@ -17,7 +17,7 @@ namespace PRIBEVIA.Tests
             Assert.True(app.Shown("SignLanguageScreen"));
             Assert.False(app.Shown("StartScreen"));
 
-            app.Run("tap SignLanguageScreen/Categories/Back");
+            app.Run("tap SignLanguageScreen/Back");
             app.Run("tap StartScreen/MetacomButton");
             Assert.True(app.Shown("MetacomScreen"));
         }
@@ -36,7 +36,7 @@ namespace PRIBEVIA.Tests
             Assert.True(CoreData.Instance.GestureContainer.HasGesture("vogel"));
 
             first.Run("tap StartScreen/SignButton");
-            Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, first.Cells("Categories/CategoryPanel/Grid/Content"));
+            Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, first.Cells("Categories/Grid/Content"));
 
             AppSession second = AppSession.Start(data, true);
             Assert.Contains(second.Log, l => l == "Local database version: 2; web database version: 2");
@@ -56,7 +56,7 @@ namespace PRIBEVIA.Tests
             Assert.Contains("Cannot connect to remote server", app.Get<TMPro.TMP_Text>("StartScreen/DataLoader/Message").text);
 
             app.Run("tap StartScreen/SignButton");
-            Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, app.Cells("Categories/CategoryPanel/Grid/Content"));
+            Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, app.Cells("Categories/Grid/Content"));
         }
     }
 }
