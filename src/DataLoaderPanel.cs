@@ -16,6 +16,7 @@ namespace PRIBEVIA
         [SerializeField] private TMP_Text messageText;
 
         private bool loading;
+        private int shownPercent;
 
         public bool DataLoaded { get; private set; }
 
@@ -62,9 +63,19 @@ namespace PRIBEVIA
             remoteLoader.InitializeAddressablesCache();
         }
 
+        /// <summary>
+        /// Each step of ten percent is logged as well.
+        /// </summary>
         private void ShowProgress(float progress)
         {
-            progressText.text = "Lade Inhalte… " + (int)(Mathf.Clamp01(progress) * 100f) + " %";
+            int percent = (int)(Mathf.Clamp01(progress) * 100f);
+            string text = "Lade Inhalte… " + percent + " %";
+            if (percent / 10 != shownPercent / 10)
+            {
+                Debug.Log("DataLoaderPanel.ShowProgress(): " + text);
+            }
+            shownPercent = percent;
+            progressText.text = text;
         }
 
         private void OnFinishedLoading(bool success, string message)

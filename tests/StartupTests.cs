@@ -32,6 +32,7 @@ namespace PRIBEVIA.Tests
             Assert.True(File.Exists(Path.Combine(data, "signlanguagedb.db")));
             Assert.Equal("2", File.ReadAllText(Path.Combine(data, "signlanguagedbversion.txt")));
             Assert.Contains(first.Log, l => l.StartsWith("Addressables not cached, start Downloading"));
+            Assert.Contains("DataLoaderPanel.ShowProgress(): Lade Inhalte… 50 %", first.Log);
             Assert.False(first.Shown("StartScreen/DataLoader"));
             Assert.True(CoreData.Instance.GestureContainer.HasGesture("vogel"));
 
@@ -57,6 +58,20 @@ namespace PRIBEVIA.Tests
 
             app.Run("tap StartScreen/SignButton");
             Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, app.Cells("Categories/Grid/Content"));
+        }
+
+        [Fact]
+        public void ALicenceKeyIsRefusedWithoutTheLicenceServerAndFiveSignsStayTheLimit()
+        {
+            AppSession app = AppSession.Warm();
+            app.Run("tap MenuButton");
+            app.Run("tap Navigation/Information");
+            app.Run("type Licence/Key ABCD-1234");
+            app.Run("tap Licence/Activate");
+
+            Assert.Equal("Lizenz konnte nicht aktiviert werden (GenericError)", app.Get<TMPro.TMP_Text>("Licence/Status").text);
+            Assert.False(CoreData.Instance.LicenseManager.HasValidLicense);
+            Assert.Equal(5, CoreData.Instance.GestureContainer.NormalGestures.Count);
         }
     }
 }
