@@ -13,7 +13,7 @@ namespace PRIBEVIA.Player
     {
         public static int Main(string[] args)
         {
-            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PRIBEVIA");
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "sign-dictionary");
             string scene = "main";
             for (int i = 0; i + 1 < args.Length; i += 2)
             {

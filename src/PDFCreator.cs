@@ -23,8 +23,8 @@ namespace PRIBEVIA
 
             new NativeShare()
                 .AddFile(path)
-                .SetSubject("PRIBEVIA Druckvorlage")
-                .SetText("Meine Druckvorlage aus PRIBEVIA")
+                .SetSubject("Druckvorlage")
+                .SetText("Meine Druckvorlage")
                 .Share();
         }
     }
