@@ -1,11 +1,9 @@
 // Stand-in for Unity's Addressables: a small replacement driven by StreamingAssets/aa/catalog.json,
 // with a local cache under persistentDataPath/aa/ filled from the catalog's remote load path.
-using System;
 using System.Collections.Generic;
 using UnityEngine.AddressableAssets.ResourceLocators;
 using UnityEngine.ResourceManagement;
 using UnityEngine.ResourceManagement.AsyncOperations;
-using UnityEngine.ResourceManagement.ResourceLocations;
 using UnityEngine.ResourceManagement.ResourceProviders;
 
 namespace UnityEngine.AddressableAssets
@@ -24,42 +22,21 @@ namespace UnityEngine.AddressableAssets
         /// </summary>
         public static AsyncOperationHandle<IResourceLocator> InitializeAsync()
         {
-            string error = null;
-            try
-            {
-                catalog = ContentCatalog.Load();
-            }
-            catch (Exception e)
-            {
-                catalog = null;
-                error = "Unable to read the content catalog " + ContentCatalog.CatalogPath + ": " + e.Message;
-            }
+            catalog = ContentCatalog.Load();
             locators.Clear();
-            IResourceLocator locator = null;
-            if (catalog != null)
-            {
-                locator = new CatalogLocator(catalog);
-                locators.Add(locator);
-            }
-            return ResourceManager.Start<IResourceLocator>(new CompletedOperation("InitializationOperation", locator, error));
+            locators.Add(new CatalogLocator(catalog));
+            return new AsyncOperationHandle<IResourceLocator>(ResourceManager.Start(new CompletedOperation(locators[0])));
         }
 
+        /// <summary>
+        /// Loads of the same address and type share one operation while it is referenced.
+        /// </summary>
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)
         {
-            ContentCatalog current = Catalog();
-            object cacheKey = (Convert.ToString(key), typeof(TObject));
-            AsyncOperationBase shared = ResourceManager.Share(cacheKey);
-            if (shared != null)
-            {
-                return new AsyncOperationHandle<TObject>(shared);
-            }
-            CatalogEntry entry = null;
-            if (current != null)
-            {
-                List<CatalogEntry> matches = current.Resolve(key, out bool _);
-                entry = matches.Count > 0 ? matches[0] : null;
-            }
-            return ResourceManager.Start<TObject>(new LoadAssetOperation(key, entry, typeof(TObject), current?.RemoteLoadPath), cacheKey);
+            object cacheKey = (key, typeof(TObject));
+            AsyncOperationBase op = ResourceManager.Share(cacheKey)
+                ?? ResourceManager.Start(new LoadAssetOperation(key, catalog.Find(key), typeof(TObject), catalog.RemoteLoadPath), cacheKey);
+            return new AsyncOperationHandle<TObject>(op);
         }
 
         /// <summary>
@@ -69,49 +46,35 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<long> GetDownloadSizeAsync(object key)
         {
             long size = 0;
-            foreach (CatalogEntry entry in Entries(key, out bool _))
+            foreach (CatalogEntry entry in catalog.Resolve(key))
             {
                 if (!ContentFileProvider.IsCached(entry))
                 {
                     size += entry.Size;
                 }
             }
-            return ResourceManager.Start<long>(new CompletedOperation("DownloadSize(" + key + ")", size, null));
+            return new AsyncOperationHandle<long>(ResourceManager.Start(new CompletedOperation(size)));
         }
 
-        public static AsyncOperationHandle DownloadDependenciesAsync(object key, bool autoReleaseHandle = false)
+        public static AsyncOperationHandle DownloadDependenciesAsync(object key, bool autoReleaseHandle)
         {
-            List<CatalogEntry> entries = Entries(key, out bool allKnown);
-            DownloadDependenciesOperation op = new DownloadDependenciesOperation(key, entries, allKnown, Catalog()?.RemoteLoadPath);
+            DownloadDependenciesOperation op = new DownloadDependenciesOperation(catalog.Resolve(key), catalog.RemoteLoadPath);
             op.AutoRelease = autoReleaseHandle;
-            return ResourceManager.Start<object>(op);
+            return new AsyncOperationHandle(ResourceManager.Start(op));
         }
 
         /// <summary>
-        /// Deletes the matching entries from the local cache; done at once.
+        /// Deletes the matching entries from the local cache; done at once and released.
         /// </summary>
         public static AsyncOperationHandle<bool> ClearDependencyCacheAsync(object key)
         {
-            return ClearDependencyCacheAsync(key, true);
-        }
-
-        public static AsyncOperationHandle<bool> ClearDependencyCacheAsync(object key, bool autoReleaseHandle)
-        {
-            string error = null;
-            foreach (CatalogEntry entry in Entries(key, out bool _))
+            foreach (CatalogEntry entry in catalog.Resolve(key))
             {
-                try
-                {
-                    ContentFileProvider.Delete(entry);
-                }
-                catch (Exception e) when (e is System.IO.IOException || e is UnauthorizedAccessException)
-                {
-                    error = "Unable to delete the cached " + entry.File + ": " + e.Message;
-                }
+                ContentFileProvider.Delete(entry);
             }
-            CompletedOperation op = new CompletedOperation("ClearCache(" + key + ")", error == null, error);
-            op.AutoRelease = autoReleaseHandle;
-            return ResourceManager.Start<bool>(op);
+            CompletedOperation op = new CompletedOperation(true);
+            op.AutoRelease = true;
+            return new AsyncOperationHandle<bool>(ResourceManager.Start(op));
         }
 
         public static void Release(AsyncOperationHandle handle)
@@ -121,7 +84,7 @@ namespace UnityEngine.AddressableAssets
 
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
         {
-            ResourceManager.Release(handle);
+            ResourceManager.Release(handle.InternalOp);
         }
 
         /// <summary>
@@ -133,11 +96,6 @@ namespace UnityEngine.AddressableAssets
             {
                 return;
             }
-            if (obj is AsyncOperationHandle handle)
-            {
-                ResourceManager.Release(handle);
-                return;
-            }
             AsyncOperationBase op = ResourceManager.FindByResult(obj);
             if (op == null)
             {
@@ -145,29 +103,6 @@ namespace UnityEngine.AddressableAssets
                 return;
             }
             ResourceManager.Release(op);
-        }
-
-        /// <summary>
-        /// As in Unity, any call initializes Addressables if that has not happened yet.
-        /// </summary>
-        private static ContentCatalog Catalog()
-        {
-            if (catalog == null)
-            {
-                InitializeAsync();
-            }
-            return catalog;
-        }
-
-        private static List<CatalogEntry> Entries(object key, out bool allKnown)
-        {
-            ContentCatalog current = Catalog();
-            if (current == null)
-            {
-                allKnown = false;
-                return new List<CatalogEntry>();
-            }
-            return current.Resolve(key, out allKnown);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     internal abstract class AsyncOperationBase
     {
-        private readonly List<KeyValuePair<Delegate, Action<AsyncOperationBase>>> completed = new List<KeyValuePair<Delegate, Action<AsyncOperationBase>>>();
+        private readonly List<(Delegate Original, Action Invoke)> completed = new List<(Delegate Original, Action Invoke)>();
 
         internal ResourceManager Manager { get; set; }
 
@@ -20,17 +20,13 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         internal bool AutoRelease { get; set; }
 
-        public bool IsDone { get; private set; }
+        internal bool IsDone { get; private set; }
 
-        public object Result { get; private set; }
+        internal object Result { get; private set; }
 
-        public AsyncOperationStatus Status { get; private set; }
+        internal AsyncOperationStatus Status { get; private set; }
 
-        public Exception OperationException { get; private set; }
-
-        public float PercentComplete => IsDone ? 1f : Mathf.Clamp01(Progress);
-
-        public abstract string DebugName { get; }
+        internal float PercentComplete => IsDone ? 1f : Progress;
 
         protected virtual float Progress => 0f;
 
@@ -46,87 +42,65 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
         }
 
-        internal void Poll()
+        internal bool Poll()
         {
             if (!IsDone)
             {
                 Update();
             }
+            return IsDone;
         }
 
         protected void Succeed(object result)
         {
-            Finish(result, AsyncOperationStatus.Succeeded, null);
+            Finish(result, AsyncOperationStatus.Succeeded);
         }
 
         protected void Fail(string message)
         {
-            Debug.LogWarning(GetType().Name + " (" + DebugName + "): " + message);
-            Finish(null, AsyncOperationStatus.Failed, new Exception(message));
+            Debug.LogWarning(GetType().Name + ": " + message);
+            Finish(null, AsyncOperationStatus.Failed);
         }
 
-        private void Finish(object result, AsyncOperationStatus status, Exception exception)
+        private void Finish(object result, AsyncOperationStatus status)
         {
-            if (IsDone)
-            {
-                return;
-            }
             Result = result;
             Status = status;
-            OperationException = exception;
             IsDone = true;
-            Manager?.OperationDone(this);
-            KeyValuePair<Delegate, Action<AsyncOperationBase>>[] callbacks = completed.ToArray();
-            completed.Clear();
-            foreach (KeyValuePair<Delegate, Action<AsyncOperationBase>> callback in callbacks)
+            Manager.OperationDone(this);
+            foreach ((Delegate _, Action invoke) in completed)
             {
-                Invoke(callback.Value);
+                invoke();
             }
+            completed.Clear();
             if (AutoRelease && ReferenceCount > 0)
             {
-                Manager?.Release(this);
+                Manager.Release(this);
             }
         }
 
         /// <summary>
         /// As in Unity, a callback added to a finished operation runs at once.
         /// </summary>
-        internal void AddCompleted(Delegate original, Action<AsyncOperationBase> invoke)
+        internal void AddCompleted(Delegate original, Action invoke)
         {
             if (IsDone)
             {
-                Invoke(invoke);
+                invoke();
             }
             else
             {
-                completed.Add(new KeyValuePair<Delegate, Action<AsyncOperationBase>>(original, invoke));
+                completed.Add((original, invoke));
             }
         }
 
         internal void RemoveCompleted(Delegate original)
         {
-            int index = completed.FindIndex(c => Equals(c.Key, original));
+            int index = completed.FindLastIndex(c => Equals(c.Original, original));
             if (index >= 0)
             {
                 completed.RemoveAt(index);
             }
-        }
-
-        private void Invoke(Action<AsyncOperationBase> callback)
-        {
-            try
-            {
-                callback(this);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-        }
-
-        public override string ToString()
-        {
-            return DebugName;
         }
     }
 }

@@ -1,83 +1,62 @@
-// Stand-in for Unity's AsyncOperationHandle: a view on an Addressables operation. A coroutine
-// can yield it (it is an IEnumerator that runs until the operation is done).
+// Stand-in for Unity's AsyncOperationHandle and AsyncOperationHandle<TObject>: views on an
+// Addressables operation. Looking at IsDone moves the operation on.
 using System;
-using System.Collections;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public struct AsyncOperationHandle : IEnumerator
+    public struct AsyncOperationHandle
     {
-        private readonly AsyncOperationBase m_InternalOp;
-
         /// <summary>
         /// Non-public, as in Unity; AddressablesRemoteLoader reaches it through reflection.
         /// </summary>
         internal AsyncOperationHandle(AsyncOperationBase op)
         {
-            m_InternalOp = op;
+            InternalOp = op;
         }
 
-        internal AsyncOperationBase InternalOp => m_InternalOp;
+        internal AsyncOperationBase InternalOp { get; }
 
-        public bool IsDone
-        {
-            get
-            {
-                m_InternalOp?.Poll();
-                return m_InternalOp != null && m_InternalOp.IsDone;
-            }
-        }
+        public bool IsDone => InternalOp.Poll();
 
-        public object Result => IsDone ? m_InternalOp.Result : null;
+        public AsyncOperationStatus Status => InternalOp.Status;
 
-        public AsyncOperationStatus Status => IsDone ? m_InternalOp.Status : AsyncOperationStatus.None;
-
-        public Exception OperationException => IsDone ? m_InternalOp.OperationException : null;
-
-        public float PercentComplete
-        {
-            get
-            {
-                m_InternalOp?.Poll();
-                return m_InternalOp == null ? 0f : m_InternalOp.PercentComplete;
-            }
-        }
-
-        public string DebugName => m_InternalOp == null ? "InvalidHandle" : m_InternalOp.DebugName;
-
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add
-            {
-                if (m_InternalOp != null && value != null)
-                {
-                    Action<AsyncOperationHandle> callback = value;
-                    m_InternalOp.AddCompleted(value, op => callback(new AsyncOperationHandle(op)));
-                }
-            }
-            remove
-            {
-                m_InternalOp?.RemoveCompleted(value);
-            }
-        }
+        public float PercentComplete => InternalOp.PercentComplete;
 
         /// <summary>
-        /// False for a default handle and once every reference has been released.
+        /// False once every reference has been released.
         /// </summary>
         public bool IsValid()
         {
-            return m_InternalOp != null && m_InternalOp.ReferenceCount > 0;
+            return InternalOp.ReferenceCount > 0;
+        }
+    }
+
+    public struct AsyncOperationHandle<TObject>
+    {
+        internal AsyncOperationHandle(AsyncOperationBase op)
+        {
+            InternalOp = op;
         }
 
-        object IEnumerator.Current => null;
+        internal AsyncOperationBase InternalOp { get; }
 
-        bool IEnumerator.MoveNext()
-        {
-            return !IsDone;
-        }
+        public bool IsDone => InternalOp.Poll();
 
-        void IEnumerator.Reset()
+        public TObject Result => InternalOp.Result is TObject result ? result : default;
+
+        public AsyncOperationStatus Status => InternalOp.Status;
+
+        public event Action<AsyncOperationHandle<TObject>> Completed
         {
+            add
+            {
+                AsyncOperationHandle<TObject> handle = this;
+                InternalOp.AddCompleted(value, () => value(handle));
+            }
+            remove
+            {
+                InternalOp.RemoveCompleted(value);
+            }
         }
     }
 }

@@ -1,8 +1,9 @@
-// Stand-in for Unity's ResourceLocationMap: the locator built from the content catalog.
+// Stand-in for Unity's ResourceLocationMap and ResourceLocationBase: the locator built from the
+// content catalog and the locations it gives, one per catalog entry.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.ResourceManagement.ResourceLocations;
-using UnityEngine.ResourceManagement.ResourceProviders;
 
 namespace UnityEngine.AddressableAssets.ResourceLocators
 {
@@ -15,58 +16,29 @@ namespace UnityEngine.AddressableAssets.ResourceLocators
             this.catalog = catalog;
         }
 
-        public IEnumerable<object> Keys
-        {
-            get
-            {
-                List<object> keys = new List<object>();
-                HashSet<string> seen = new HashSet<string>();
-                foreach (CatalogEntry entry in catalog.Entries)
-                {
-                    if (seen.Add(entry.Address))
-                    {
-                        keys.Add(entry.Address);
-                    }
-                }
-                foreach (CatalogEntry entry in catalog.Entries)
-                {
-                    foreach (string label in entry.Labels)
-                    {
-                        if (seen.Add(label))
-                        {
-                            keys.Add(label);
-                        }
-                    }
-                }
-                return keys;
-            }
-        }
+        /// <summary>
+        /// The addresses, then the labels, each once.
+        /// </summary>
+        public IEnumerable<object> Keys => catalog.Entries.Select(e => e.Address).Concat(catalog.Entries.SelectMany(e => e.Labels)).Distinct().ToList();
 
         /// <summary>
-        /// A key is an address or a label; type, unless null or object, keeps only the entries
-        /// that can be loaded as that type.
+        /// A key is an address or a label. The type is not looked at: the only caller asks for
+        /// object.
         /// </summary>
         public bool Locate(object key, Type type, out IList<IResourceLocation> locations)
         {
-            locations = null;
-            if (!(key is string text))
-            {
-                return false;
-            }
-            List<IResourceLocation> found = new List<IResourceLocation>();
-            foreach (CatalogEntry entry in catalog.Entries)
-            {
-                if ((entry.Address == text || entry.Labels.Contains(text)) && AssetFactory.CanMake(entry, type))
-                {
-                    found.Add(new CatalogLocation(entry));
-                }
-            }
-            if (found.Count == 0)
-            {
-                return false;
-            }
-            locations = found;
-            return true;
+            locations = catalog.Resolve(key).Select(e => (IResourceLocation)new CatalogLocation(e.Address)).ToList();
+            return locations.Count > 0;
         }
+    }
+
+    internal sealed class CatalogLocation : IResourceLocation
+    {
+        public CatalogLocation(string address)
+        {
+            PrimaryKey = address;
+        }
+
+        public string PrimaryKey { get; }
     }
 }

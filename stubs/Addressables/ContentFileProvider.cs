@@ -5,10 +5,8 @@ using UnityEngine.AddressableAssets;
 
 namespace UnityEngine.ResourceManagement.ResourceProviders
 {
-    public static class ContentFileProvider
+    internal static class ContentFileProvider
     {
-        public static string CacheFolder => Path.Combine(Application.persistentDataPath, "aa");
-
         /// <summary>
         /// A file counts as cached only when it has the size the catalog gives.
         /// </summary>
@@ -25,30 +23,21 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
 
         internal static void Store(CatalogEntry entry, byte[] bytes)
         {
-            Directory.CreateDirectory(CacheFolder);
-            string path = CachePath(entry);
-            string temporary = path + ".part";
-            File.WriteAllBytes(temporary, bytes);
-            File.Move(temporary, path, true);
+            Directory.CreateDirectory(Path.GetDirectoryName(CachePath(entry)));
+            File.WriteAllBytes(CachePath(entry), bytes);
         }
 
         internal static void Delete(CatalogEntry entry)
         {
-            string path = CachePath(entry);
-            if (File.Exists(path))
+            if (File.Exists(CachePath(entry)))
             {
-                File.Delete(path);
+                File.Delete(CachePath(entry));
             }
-        }
-
-        internal static FileDownload Download(CatalogEntry entry, string remoteLoadPath)
-        {
-            return new FileDownload(entry, remoteLoadPath + entry.File);
         }
 
         private static string CachePath(CatalogEntry entry)
         {
-            return Path.Combine(CacheFolder, Path.GetFileName(entry.File));
+            return Path.Combine(Application.persistentDataPath, "aa", entry.File);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's download operation behind DownloadDependenciesAsync: fetches the given
 // entries that are not cached yet, one after the other.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.ResourceProviders;
 
@@ -8,57 +9,27 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     internal sealed class DownloadDependenciesOperation : AsyncOperationBase
     {
-        private readonly object key;
-        private readonly List<CatalogEntry> entries;
-        private readonly bool keysKnown;
         private readonly string remoteLoadPath;
-        private readonly List<CatalogEntry> pending = new List<CatalogEntry>();
+        private readonly List<CatalogEntry> pending;
         private readonly List<string> errors = new List<string>();
-        private FileDownload current;
-        private long totalBytes;
+        private readonly long totalBytes;
         private long finishedBytes;
+        private FileDownload current;
 
-        public DownloadDependenciesOperation(object key, List<CatalogEntry> entries, bool keysKnown, string remoteLoadPath)
+        public DownloadDependenciesOperation(List<CatalogEntry> entries, string remoteLoadPath)
         {
-            this.key = key;
-            this.entries = entries;
-            this.keysKnown = keysKnown;
             this.remoteLoadPath = remoteLoadPath;
+            pending = entries.FindAll(e => !ContentFileProvider.IsCached(e));
+            totalBytes = pending.Sum(e => e.Size);
         }
-
-        public override string DebugName => "Dependencies(" + key + ")";
 
         /// <summary>
         /// By bytes: the finished files plus the running file's share.
         /// </summary>
-        protected override float Progress
-        {
-            get
-            {
-                if (totalBytes <= 0)
-                {
-                    return 0f;
-                }
-                float running = current == null ? 0f : current.Progress * current.Entry.Size;
-                return (finishedBytes + running) / totalBytes;
-            }
-        }
+        protected override float Progress => (finishedBytes + current.Progress * current.Entry.Size) / totalBytes;
 
         internal override void Execute()
         {
-            if (!keysKnown)
-            {
-                Fail("InvalidKeyException: no location found for key " + key);
-                return;
-            }
-            foreach (CatalogEntry entry in entries)
-            {
-                if (!ContentFileProvider.IsCached(entry))
-                {
-                    pending.Add(entry);
-                    totalBytes += entry.Size;
-                }
-            }
             StartNext();
         }
 
@@ -66,7 +37,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             while (current != null && current.Poll())
             {
-                if (!current.Succeeded)
+                if (current.Bytes == null)
                 {
                     errors.Add(current.Error);
                 }
@@ -80,9 +51,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         {
             if (pending.Count > 0)
             {
-                CatalogEntry next = pending[0];
+                current = new FileDownload(pending[0], remoteLoadPath);
                 pending.RemoveAt(0);
-                current = ContentFileProvider.Download(next, remoteLoadPath);
             }
             else if (errors.Count == 0)
             {

@@ -1,7 +1,5 @@
 // Stand-in for the transfer inside Unity's AssetBundleProvider: one content file fetched through
 // UnityWebRequest into the local cache, polled from the main thread.
-using System;
-using System.IO;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Networking;
 
@@ -9,64 +7,45 @@ namespace UnityEngine.ResourceManagement.ResourceProviders
 {
     internal sealed class FileDownload
     {
-        private readonly CatalogEntry entry;
-        private readonly string url;
-        private UnityWebRequest request;
+        private readonly UnityWebRequest request;
+        private bool done;
 
-        public FileDownload(CatalogEntry entry, string url)
+        public FileDownload(CatalogEntry entry, string remoteLoadPath)
         {
-            this.entry = entry;
-            this.url = url;
-            request = UnityWebRequest.Get(url);
+            Entry = entry;
+            request = UnityWebRequest.Get(remoteLoadPath + entry.File);
             request.SendWebRequest();
         }
 
-        public CatalogEntry Entry => entry;
+        public CatalogEntry Entry { get; }
 
-        public bool Done { get; private set; }
-
-        public bool Succeeded { get; private set; }
-
+        /// <summary>
+        /// The file's content once it has arrived; null after a failure.
+        /// </summary>
         public byte[] Bytes { get; private set; }
 
         public string Error { get; private set; }
 
-        public float Progress => Done ? 1f : request.downloadProgress;
+        public float Progress => done ? 1f : request.downloadProgress;
 
         /// <summary>
         /// Returns whether the transfer has ended; on success the file is in the cache.
         /// </summary>
         public bool Poll()
         {
-            if (Done)
+            if (done || !request.isDone)
             {
-                return true;
+                return done;
             }
-            if (!request.isDone)
+            done = true;
+            if (request.result == UnityWebRequest.Result.Success)
             {
-                return false;
-            }
-            Done = true;
-            if (request.result != UnityWebRequest.Result.Success)
-            {
-                Error = "Unable to download " + url + ": " + request.error;
-            }
-            else if (request.downloadHandler.data.Length != entry.Size)
-            {
-                Error = "Unable to download " + url + ": got " + request.downloadHandler.data.Length + " bytes, the catalog says " + entry.Size;
+                Bytes = request.downloadHandler.data;
+                ContentFileProvider.Store(Entry, Bytes);
             }
             else
             {
-                try
-                {
-                    ContentFileProvider.Store(entry, request.downloadHandler.data);
-                    Bytes = request.downloadHandler.data;
-                    Succeeded = true;
-                }
-                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
-                {
-                    Error = "Unable to cache " + entry.File + ": " + e.Message;
-                }
+                Error = "Unable to download " + request.url + ": " + request.error;
             }
             request.Dispose();
             return true;

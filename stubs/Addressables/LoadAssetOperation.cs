@@ -1,9 +1,10 @@
-// Stand-in for Unity's ProviderOperation for LoadAssetAsync: an asset read from the local cache,
-// or downloaded into it first, and made into the requested type.
+// Stand-in for Unity's ProviderOperation for LoadAssetAsync and the loading half of its asset
+// providers: an asset read from the local cache, or downloaded into it first, and made into the
+// requested type.
 using System;
-using System.IO;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.ResourceProviders;
+using UnityEngine.Video;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
@@ -23,47 +24,29 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             this.remoteLoadPath = remoteLoadPath;
         }
 
-        public override string DebugName => "Resource<" + type.Name + ">(" + key + ")";
-
-        protected override float Progress => download == null ? 0f : download.Progress;
-
         internal override void Execute()
         {
             if (entry == null)
             {
-                Fail("InvalidKeyException: no location found for key " + key + " and type " + type.Name);
-                return;
+                Fail("InvalidKeyException: no location found for key " + key);
             }
-            if (!AssetFactory.CanMake(entry, type))
+            else if (ContentFileProvider.IsCached(entry))
             {
-                Fail(entry.File + " cannot be loaded as " + type.Name);
-                return;
+                MakeAsset(ContentFileProvider.ReadCached(entry));
             }
-            if (ContentFileProvider.IsCached(entry))
+            else
             {
-                byte[] bytes;
-                try
-                {
-                    bytes = ContentFileProvider.ReadCached(entry);
-                }
-                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
-                {
-                    Fail("Unable to read the cached " + entry.File + ": " + e.Message);
-                    return;
-                }
-                MakeAsset(bytes);
-                return;
+                download = new FileDownload(entry, remoteLoadPath);
             }
-            download = ContentFileProvider.Download(entry, remoteLoadPath);
         }
 
         protected override void Update()
         {
-            if (download == null || !download.Poll())
+            if (!download.Poll())
             {
                 return;
             }
-            if (download.Succeeded)
+            if (download.Bytes != null)
             {
                 MakeAsset(download.Bytes);
             }
@@ -75,7 +58,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         private void MakeAsset(byte[] bytes)
         {
-            object asset = AssetFactory.Make(entry, bytes, type);
+            object asset = Make(bytes);
             if (asset == null)
             {
                 Fail(entry.File + " cannot be loaded as " + type.Name);
@@ -84,6 +67,38 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             {
                 Succeed(asset);
             }
+        }
+
+        /// <summary>
+        /// A Sprite from an image file; clips and text from any file. Null for anything else.
+        /// </summary>
+        private object Make(byte[] bytes)
+        {
+            if (type == typeof(Sprite))
+            {
+                Texture2D texture = new Texture2D(1, 1);
+                if (!texture.LoadImage(bytes))
+                {
+                    return null;
+                }
+                texture.name = entry.Address;
+                Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                sprite.name = entry.Address;
+                return sprite;
+            }
+            if (type == typeof(VideoClip))
+            {
+                return new VideoClip(entry.Address, entry.Length);
+            }
+            if (type == typeof(AudioClip))
+            {
+                return new AudioClip(entry.Address, (float)entry.Length);
+            }
+            if (type == typeof(TextAsset))
+            {
+                return new TextAsset(entry.Address, bytes);
+            }
+            return null;
         }
     }
 }

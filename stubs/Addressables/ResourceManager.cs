@@ -27,18 +27,13 @@ namespace UnityEngine.ResourceManagement
         /// </summary>
         public void Release(AsyncOperationHandle handle)
         {
-            if (!handle.IsValid())
-            {
-                Debug.LogWarning("ResourceManager.Release(): the handle is not valid (already released?)");
-                return;
-            }
             Release(handle.InternalOp);
         }
 
         /// <summary>
         /// Tracks the operation under key (a fresh key when null) and starts it.
         /// </summary>
-        internal AsyncOperationHandle<TObject> Start<TObject>(AsyncOperationBase op, object key = null)
+        internal AsyncOperationBase Start(AsyncOperationBase op, object key = null)
         {
             op.Manager = this;
             op.CacheKey = key ?? new object();
@@ -52,7 +47,7 @@ namespace UnityEngine.ResourceManagement
                     Player.BusyChecks.Add(busyCheck);
                 }
             }
-            return new AsyncOperationHandle<TObject>(op);
+            return op;
         }
 
         /// <summary>
@@ -65,7 +60,7 @@ namespace UnityEngine.ResourceManagement
             {
                 return null;
             }
-            if (op.IsDone && op.Status == AsyncOperationStatus.Failed)
+            if (op.Status == AsyncOperationStatus.Failed)
             {
                 m_AssetOperationCache.Remove(key);
                 op.CacheKey = new object();
@@ -83,7 +78,7 @@ namespace UnityEngine.ResourceManagement
         {
             foreach (AsyncOperationBase op in m_AssetOperationCache.Values)
             {
-                if (op is LoadAssetOperation && op.IsDone && ReferenceEquals(op.Result, asset))
+                if (ReferenceEquals(op.Result, asset))
                 {
                     return op;
                 }
@@ -93,12 +88,8 @@ namespace UnityEngine.ResourceManagement
 
         internal void Release(AsyncOperationBase op)
         {
-            if (op.ReferenceCount <= 0)
-            {
-                return;
-            }
             op.ReferenceCount--;
-            if (op.ReferenceCount == 0 && op.CacheKey != null && m_AssetOperationCache.TryGetValue(op.CacheKey, out AsyncOperationBase kept) && kept == op)
+            if (op.ReferenceCount == 0)
             {
                 m_AssetOperationCache.Remove(op.CacheKey);
             }
