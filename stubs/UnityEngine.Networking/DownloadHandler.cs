@@ -1,35 +1,21 @@
-// Stand-in for Unity's DownloadHandler: receives the response body of a web request.
-using System;
+// Stand-in for Unity's DownloadHandler and DownloadHandlerBuffer: receive the response body of a
+// web request and keep it in memory.
 using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public abstract class DownloadHandler : IDisposable
+    public abstract class DownloadHandler
     {
-        public byte[] data => GetData();
-
-        public string text => GetText();
-
-        protected virtual byte[] GetData()
-        {
-            return null;
-        }
-
-        protected virtual string GetText()
-        {
-            byte[] bytes = GetData();
-            return bytes == null ? null : Encoding.UTF8.GetString(bytes);
-        }
-
         /// <summary>
-        /// Stand-in only: the whole body, handed over on the main thread when the request ends.
+        /// The whole body, handed over on the main thread when the request ends; null after a
+        /// connection error.
         /// </summary>
-        internal virtual void ReceiveData(byte[] body)
-        {
-        }
+        public byte[] data { get; internal set; }
 
-        public void Dispose()
-        {
-        }
+        public string text => Encoding.UTF8.GetString(data);
+    }
+
+    public sealed class DownloadHandlerBuffer : DownloadHandler
+    {
     }
 }

@@ -6,38 +6,23 @@ namespace UnityEngine.Networking
 {
     internal static class StandInHosts
     {
-        public const string Variable = "STANDIN_HOSTS";
-
         /// <summary>
-        /// STANDIN_HOSTS is a comma-separated list of prefix=replacement pairs; the longest
-        /// matching prefix wins. The setting is read on every call so that it can change at run
-        /// time.
+        /// STANDIN_HOSTS is a comma-separated list of prefix=replacement pairs; the first matching
+        /// prefix is replaced. The setting is read on every call so that it can change at run time.
         /// </summary>
         public static string Map(string url)
         {
-            string setting = Environment.GetEnvironmentVariable(Variable);
-            if (string.IsNullOrEmpty(setting) || url == null)
+            string setting = Environment.GetEnvironmentVariable("STANDIN_HOSTS") ?? "";
+            foreach (string pair in setting.Split(',', StringSplitOptions.RemoveEmptyEntries))
             {
-                return url;
-            }
-            string bestPrefix = null;
-            string bestReplacement = null;
-            foreach (string pair in setting.Split(','))
-            {
-                int separator = pair.IndexOf('=');
-                if (separator <= 0)
+                string[] parts = pair.Split('=', 2);
+                string prefix = parts[0].Trim();
+                if (parts.Length == 2 && url.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
                 {
-                    continue;
-                }
-                string prefix = pair.Substring(0, separator).Trim();
-                string replacement = pair.Substring(separator + 1).Trim();
-                if (url.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && (bestPrefix == null || prefix.Length > bestPrefix.Length))
-                {
-                    bestPrefix = prefix;
-                    bestReplacement = replacement;
+                    return parts[1].Trim() + url.Substring(prefix.Length);
                 }
             }
-            return bestPrefix == null ? url : bestReplacement + url.Substring(bestPrefix.Length);
+            return url;
         }
     }
 }

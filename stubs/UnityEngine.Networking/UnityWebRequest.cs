@@ -1,12 +1,10 @@
 // Stand-in for Unity's UnityWebRequest: real HTTP through one shared HttpClient. The transfer runs
-// on the thread pool and only leaves its outcome in fields; the main thread takes it over when it
-// next looks at the request (isDone, result, ...) or when the player polls its busy checks.
+// on the thread pool and only leaves its outcome in a field; the main thread takes it over when it
+// next looks at isDone or when the player polls its busy checks.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -19,8 +17,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         /// <summary>
@@ -28,33 +25,29 @@ namespace UnityEngine.Networking
         /// </summary>
         private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false })
         {
-            Timeout = System.Threading.Timeout.InfiniteTimeSpan
+            Timeout = Timeout.InfiniteTimeSpan
         };
 
         private static readonly List<UnityWebRequest> inFlight = new List<UnityWebRequest>();
         private static readonly Func<bool> busyCheck = PollInFlight;
 
+        private readonly string method;
         private readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
         private CancellationTokenSource cancellation;
-        private bool sent;
         private bool done;
-        private volatile bool aborted;
-        private Result currentResult = Result.InProgress;
-        private long currentResponseCode;
-        private string currentError;
 
-        // Written by the worker; read by the main thread only after finished is set.
-        private volatile bool finished;
-        private Result workerResult;
-        private long workerResponseCode;
-        private string workerError;
-        private byte[] workerBody;
+        // Written by the worker, each once it is complete; read by the main thread.
+        private volatile Outcome outcome;
         private long receivedBytes;
-        private long expectedBytes = -1;
+        private long expectedBytes;
 
-        public string url { get; set; }
+        public UnityWebRequest(string url, string method)
+        {
+            this.url = url;
+            this.method = method;
+        }
 
-        public string method { get; set; }
+        public string url { get; }
 
         public UploadHandler uploadHandler { get; set; }
 
@@ -65,10 +58,31 @@ namespace UnityEngine.Networking
         /// </summary>
         public int timeout { get; set; }
 
-        public UnityWebRequest(string url, string method)
+        /// <summary>
+        /// Set when the request is done, as are responseCode and error.
+        /// </summary>
+        public Result result { get; private set; }
+
+        public long responseCode { get; private set; }
+
+        public string error { get; private set; }
+
+        public bool isDone
         {
-            this.url = url;
-            this.method = method;
+            get
+            {
+                Poll();
+                return done;
+            }
+        }
+
+        public float downloadProgress
+        {
+            get
+            {
+                long expected = Interlocked.Read(ref expectedBytes);
+                return expected > 0 ? (float)Interlocked.Read(ref receivedBytes) / expected : 0f;
+            }
         }
 
         public static UnityWebRequest Get(string uri)
@@ -81,87 +95,25 @@ namespace UnityEngine.Networking
             return new UnityWebRequest(uri, "HEAD") { downloadHandler = new DownloadHandlerBuffer() };
         }
 
-        public bool isDone
-        {
-            get
-            {
-                Poll();
-                return done;
-            }
-        }
-
-        public Result result
-        {
-            get
-            {
-                Poll();
-                return currentResult;
-            }
-        }
-
-        public long responseCode
-        {
-            get
-            {
-                Poll();
-                return currentResponseCode;
-            }
-        }
-
-        public string error
-        {
-            get
-            {
-                Poll();
-                return currentError;
-            }
-        }
-
-        public float downloadProgress
-        {
-            get
-            {
-                Poll();
-                if (done)
-                {
-                    return 1f;
-                }
-                long expected = Interlocked.Read(ref expectedBytes);
-                if (!sent || expected <= 0)
-                {
-                    return 0f;
-                }
-                return Mathf.Clamp01((float)Interlocked.Read(ref receivedBytes) / expected);
-            }
-        }
-
         public void SetRequestHeader(string name, string value)
         {
-            if (sent)
-            {
-                throw new InvalidOperationException("UnityWebRequest has already been sent; its request headers cannot be altered");
-            }
-            headers.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             headers.Add(new KeyValuePair<string, string>(name, value));
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            if (sent)
+            HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), StandInHosts.Map(url));
+            if (uploadHandler != null)
             {
-                throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin request");
+                message.Content = new ByteArrayContent(uploadHandler.data);
             }
-            sent = true;
-            UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation(this);
-            HttpRequestMessage message;
-            try
+            foreach (KeyValuePair<string, string> header in headers)
             {
-                message = BuildMessage();
-            }
-            catch (Exception e) when (e is UriFormatException || e is ArgumentException || e is InvalidOperationException)
-            {
-                Finish(Result.ConnectionError, 0, "Malformed URL", null);
-                return operation;
+                // Content-Type and the other Content-* headers belong to the body.
+                if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value))
+                {
+                    message.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
             }
             cancellation = new CancellationTokenSource();
             if (timeout > 0)
@@ -178,7 +130,7 @@ namespace UnityEngine.Networking
             }
             CancellationToken token = cancellation.Token;
             Task.Run(() => TransferAsync(message, token));
-            return operation;
+            return new UnityWebRequestAsyncOperation(this);
         }
 
         /// <summary>
@@ -186,55 +138,17 @@ namespace UnityEngine.Networking
         /// </summary>
         public void Abort()
         {
-            Poll();
-            if (!sent || done)
+            if (isDone)
             {
                 return;
             }
-            aborted = true;
-            cancellation?.Cancel();
-            currentResult = Result.ConnectionError;
-            currentResponseCode = 0;
-            currentError = "Request aborted";
-            done = true;
-            lock (inFlight)
-            {
-                inFlight.Remove(this);
-            }
+            cancellation.Cancel();
+            Take(new Outcome(Result.ConnectionError, 0, "Request aborted", null));
         }
 
         public void Dispose()
         {
             Abort();
-            uploadHandler?.Dispose();
-            downloadHandler?.Dispose();
-        }
-
-        private HttpRequestMessage BuildMessage()
-        {
-            HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method ?? "GET"), new Uri(StandInHosts.Map(url), UriKind.Absolute));
-            if (uploadHandler != null && uploadHandler.data != null)
-            {
-                message.Content = new ByteArrayContent(uploadHandler.data);
-                string type = uploadHandler.contentType ?? "application/octet-stream";
-                message.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(type);
-            }
-            foreach (KeyValuePair<string, string> header in headers)
-            {
-                if (header.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-                {
-                    if (message.Content != null)
-                    {
-                        message.Content.Headers.Remove(header.Key);
-                        message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                    }
-                }
-                else
-                {
-                    message.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                }
-            }
-            return message;
         }
 
         /// <summary>
@@ -242,15 +156,12 @@ namespace UnityEngine.Networking
         /// </summary>
         private async Task TransferAsync(HttpRequestMessage message, CancellationToken token)
         {
-            Result outcome;
-            long code = 0;
-            string errorText = null;
-            byte[] body = null;
             try
             {
+                using (message)
                 using (HttpResponseMessage response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, token).ConfigureAwait(false))
                 {
-                    Interlocked.Exchange(ref expectedBytes, response.Content.Headers.ContentLength ?? -1);
+                    Interlocked.Exchange(ref expectedBytes, response.Content.Headers.ContentLength ?? 0);
                     using (Stream stream = await response.Content.ReadAsStreamAsync(token).ConfigureAwait(false))
                     using (MemoryStream buffer = new MemoryStream())
                     {
@@ -261,54 +172,21 @@ namespace UnityEngine.Networking
                             buffer.Write(chunk, 0, read);
                             Interlocked.Add(ref receivedBytes, read);
                         }
-                        body = buffer.ToArray();
-                    }
-                    code = (long)response.StatusCode;
-                    if (response.IsSuccessStatusCode)
-                    {
-                        outcome = Result.Success;
-                    }
-                    else
-                    {
-                        outcome = Result.ProtocolError;
-                        errorText = "HTTP/1.1 " + code + " " + response.ReasonPhrase;
+                        long code = (long)response.StatusCode;
+                        outcome = response.IsSuccessStatusCode
+                            ? new Outcome(Result.Success, code, null, buffer.ToArray())
+                            : new Outcome(Result.ProtocolError, code, "HTTP/1.1 " + code + " " + response.ReasonPhrase, buffer.ToArray());
                     }
                 }
             }
             catch (OperationCanceledException)
             {
-                outcome = Result.ConnectionError;
-                errorText = aborted ? "Request aborted" : "Request timeout";
-            }
-            catch (HttpRequestException e) when (e.InnerException is SocketException socket && socket.SocketErrorCode == SocketError.HostNotFound)
-            {
-                outcome = Result.ConnectionError;
-                errorText = "Cannot resolve destination host";
+                outcome = new Outcome(Result.ConnectionError, 0, "Request timeout", null);
             }
             catch (Exception)
             {
-                outcome = Result.ConnectionError;
-                errorText = "Cannot connect to destination host";
+                outcome = new Outcome(Result.ConnectionError, 0, "Cannot connect to destination host", null);
             }
-            finally
-            {
-                message.Dispose();
-            }
-            if (outcome == Result.ConnectionError)
-            {
-                code = 0;
-                body = null;
-            }
-            Finish(outcome, code, errorText, body);
-        }
-
-        private void Finish(Result outcome, long code, string errorText, byte[] body)
-        {
-            workerResult = outcome;
-            workerResponseCode = code;
-            workerError = errorText;
-            workerBody = body;
-            finished = true;
         }
 
         /// <summary>
@@ -316,21 +194,23 @@ namespace UnityEngine.Networking
         /// </summary>
         private void Poll()
         {
-            if (done || !finished)
+            if (!done && outcome != null)
             {
-                return;
+                Take(outcome);
             }
+        }
+
+        private void Take(Outcome final)
+        {
             done = true;
-            currentResult = workerResult;
-            currentResponseCode = workerResponseCode;
-            currentError = workerError;
-            if (workerBody != null)
+            result = final.Result;
+            responseCode = final.Code;
+            error = final.Error;
+            if (downloadHandler != null)
             {
-                downloadHandler?.ReceiveData(workerBody);
+                downloadHandler.data = final.Body;
             }
-            workerBody = null;
-            cancellation?.Dispose();
-            cancellation = null;
+            cancellation.Dispose();
             lock (inFlight)
             {
                 inFlight.Remove(this);
@@ -353,5 +233,7 @@ namespace UnityEngine.Networking
                 return inFlight.Count > 0;
             }
         }
+
+        private sealed record Outcome(Result Result, long Code, string Error, byte[] Body);
     }
 }

@@ -4,15 +4,13 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
+        private readonly UnityWebRequest request;
 
         internal UnityWebRequestAsyncOperation(UnityWebRequest request)
         {
-            webRequest = request;
+            this.request = request;
         }
 
-        public override bool isDone => webRequest.isDone;
-
-        public override float progress => webRequest.downloadProgress;
+        public override bool isDone => request.isDone;
     }
 }

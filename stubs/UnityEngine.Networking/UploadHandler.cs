@@ -1,16 +1,17 @@
-// Stand-in for Unity's UploadHandler: the body a web request sends.
-using System;
-
+// Stand-in for Unity's UploadHandler and UploadHandlerRaw: the body a web request sends, given as
+// a byte array.
 namespace UnityEngine.Networking
 {
-    public abstract class UploadHandler : IDisposable
+    public abstract class UploadHandler
     {
         public byte[] data { get; protected set; }
+    }
 
-        public string contentType { get; set; }
-
-        public void Dispose()
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data)
         {
+            this.data = data;
         }
     }
 }
