@@ -15,7 +15,7 @@ namespace DeviceClipboard
         {
             LastImage = png;
             LastLabel = label;
-            Debug.Log("Clipboard.SetImage(): copied " + (png == null ? 0 : png.Length) + " bytes for " + label);
+            Debug.Log("Clipboard.SetImage(): copied " + png.Length + " bytes for " + label);
         }
     }
 }

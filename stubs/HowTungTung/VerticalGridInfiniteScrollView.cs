@@ -23,19 +23,7 @@ namespace HowTungTung
         /// <summary>
         /// The size last given to SetCellSizes; before that, the first entry's size.
         /// </summary>
-        public Vector2 CurrentCellSize
-        {
-            get
-            {
-                if (cellSizeSet || dataList.Count == 0)
-                {
-                    return cellSize;
-                }
-                return dataList[0].cellSize;
-            }
-        }
-
-        private int Columns => System.Math.Max(1, columeCount);
+        public Vector2 CurrentCellSize => cellSizeSet || dataList.Count == 0 ? cellSize : dataList[0].cellSize;
 
         public void Add(InfiniteCellData data)
         {
@@ -54,18 +42,13 @@ namespace HowTungTung
         /// </summary>
         public void Remove(int[] indices)
         {
-            HashSet<int> toRemove = new HashSet<int>(indices);
             for (int i = dataList.Count - 1; i >= 0; i--)
             {
-                if (toRemove.Contains(dataList[i].index))
+                if (System.Array.IndexOf(indices, i) >= 0)
                 {
                     dataList.RemoveAt(i);
-                    InfiniteCell cell = cellList[i];
+                    DestroyImmediate(cellList[i].gameObject);
                     cellList.RemoveAt(i);
-                    if (cell != null)
-                    {
-                        DestroyImmediate(cell.gameObject);
-                    }
                 }
             }
             for (int i = 0; i < dataList.Count; i++)
@@ -79,18 +62,12 @@ namespace HowTungTung
         {
             foreach (InfiniteCell cell in cellList)
             {
-                if (cell != null)
-                {
-                    DestroyImmediate(cell.gameObject);
-                }
+                DestroyImmediate(cell.gameObject);
             }
             cellList.Clear();
             dataList.Clear();
-            if (scrollRect != null && scrollRect.content != null)
-            {
-                scrollRect.content.anchoredPosition = new Vector2(scrollRect.content.anchoredPosition.x, 0);
-                UpdateContentSize();
-            }
+            scrollRect.content.anchoredPosition = new Vector2(scrollRect.content.anchoredPosition.x, 0);
+            UpdateContentSize();
         }
 
         /// <summary>
@@ -112,80 +89,55 @@ namespace HowTungTung
         /// </summary>
         public void Snap(int index, float duration)
         {
-            if (index < 0 || index >= dataList.Count)
-            {
-                return;
-            }
             RectTransform content = scrollRect.content;
-            float rowHeight = CurrentCellSize.y;
-            float contentHeight = content.sizeDelta.y;
-            float viewHeight = ((RectTransform)scrollRect.transform).rect.height;
-            float maxY = System.Math.Max(0f, contentHeight - viewHeight);
-            float y = Mathf.Clamp(index / Columns * rowHeight, 0, maxY);
+            float maxY = System.Math.Max(0f, content.sizeDelta.y - ((RectTransform)scrollRect.transform).rect.height);
+            float y = Mathf.Clamp(index / columeCount * CurrentCellSize.y, 0, maxY);
             content.anchoredPosition = new Vector2(content.anchoredPosition.x, y);
-            float normalized = maxY > 0 ? 1f - y / maxY : 1f;
-            scrollRect.onValueChanged.Invoke(new Vector2(0, normalized));
+            scrollRect.onValueChanged.Invoke(new Vector2(0, maxY > 0 ? 1f - y / maxY : 1f));
         }
 
+        /// <summary>
+        /// Takes effect with the next Refresh, which the callers make next.
+        /// </summary>
         public void SetCellSizes(Vector2 size)
         {
             cellSize = size;
             cellSizeSet = true;
-            foreach (InfiniteCellData data in dataList)
-            {
-                data.cellSize = size;
-            }
-            for (int i = 0; i < dataList.Count; i++)
-            {
-                Place(i);
-            }
-            UpdateContentSize();
+            dataList.ForEach(d => d.cellSize = size);
         }
 
+        /// <summary>
+        /// Takes effect with the next Refresh, which the caller makes next.
+        /// </summary>
         public void SetFontSizes(int fontSize)
         {
-            foreach (InfiniteCellData data in dataList)
-            {
-                data.fontSize = fontSize;
-            }
-            RefreshCells();
+            dataList.ForEach(d => d.fontSize = fontSize);
         }
 
         public void ShowMetacoms(bool show)
         {
-            foreach (InfiniteCellData data in dataList)
-            {
-                data.showMetacom = show;
-            }
+            dataList.ForEach(d => d.showMetacom = show);
             RefreshCells();
         }
 
         public void ShowTitles(bool show)
         {
-            foreach (InfiniteCellData data in dataList)
-            {
-                data.showTitle = show;
-            }
+            dataList.ForEach(d => d.showTitle = show);
             RefreshCells();
         }
 
         private void Place(int i)
         {
-            InfiniteCell cell = cellList[i];
-            if (cell == null)
-            {
-                return;
-            }
             Vector2 size = CurrentCellSize;
-            RectTransform rt = cell.RectTransform;
-            rt.anchoredPosition = new Vector2(i % Columns * size.x, 0f - i / Columns * size.y);
+            RectTransform rt = cellList[i].RectTransform;
+            rt.anchoredPosition = new Vector2(i % columeCount * size.x, 0f - i / columeCount * size.y);
             rt.sizeDelta = dataList[i].cellSize;
         }
 
         private void UpdateContentSize()
         {
             RectTransform content = scrollRect.content;
-            int rows = (dataList.Count + Columns - 1) / Columns;
+            int rows = (dataList.Count + columeCount - 1) / columeCount;
             content.sizeDelta = new Vector2(content.sizeDelta.x, rows * CurrentCellSize.y);
         }
 
@@ -193,10 +145,7 @@ namespace HowTungTung
         {
             for (int i = 0; i < dataList.Count; i++)
             {
-                if (cellList[i] != null)
-                {
-                    cellList[i].CellData = dataList[i];
-                }
+                cellList[i].CellData = dataList[i];
             }
         }
     }

@@ -6,50 +6,37 @@ namespace NativeShareNamespace
 {
     public class NativeShare
     {
-        private static List<string> lastSharedFiles = new List<string>();
-
         private readonly List<string> files = new List<string>();
-        private string subject = "";
-        private string text = "";
-        private string title = "";
+        private string subject;
+        private string text;
 
         /// <summary>
         /// Stand-in only: the files of the most recent Share().
         /// </summary>
-        public static IReadOnlyList<string> LastSharedFiles => lastSharedFiles;
+        public static IReadOnlyList<string> LastSharedFiles { get; private set; } = new List<string>();
 
-        public NativeShare AddFile(string path, string mime = null)
+        public NativeShare AddFile(string path)
         {
-            if (!string.IsNullOrEmpty(path))
-            {
-                files.Add(path);
-            }
+            files.Add(path);
             return this;
         }
 
         public NativeShare SetSubject(string subject)
         {
-            this.subject = subject ?? "";
+            this.subject = subject;
             return this;
         }
 
         public NativeShare SetText(string text)
         {
-            this.text = text ?? "";
+            this.text = text;
             return this;
         }
 
-        public NativeShare SetTitle(string title)
+        public void Share()
         {
-            this.title = title ?? "";
-            return this;
-        }
-
-        public NativeShare Share()
-        {
-            lastSharedFiles = new List<string>(files);
-            Debug.Log("NativeShare.Share(): shared " + string.Join(", ", files));
-            return this;
+            LastSharedFiles = files;
+            Debug.Log("NativeShare.Share(): shared " + string.Join(", ", files) + " (" + subject + ": " + text + ")");
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for SQLite4Unity3d's SQLiteConnection: a thin adapter handing on to sqlite-net-pcl.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using SQLite;
 
@@ -29,21 +30,15 @@ namespace SQLite4Unity3d
         }
 
         /// <summary>
-        /// Looks the row up by the property marked with SQLite4Unity3d's PrimaryKey (or sqlite-net's
-        /// own); null when there is no such row.
+        /// Looks the row up by the property marked with SQLite4Unity3d's PrimaryKey; null when
+        /// there is no such row.
         /// </summary>
         public T Find<T>(object pk) where T : new()
         {
-            PropertyInfo key = FindKeyProperty(typeof(T));
-            if (key == null)
-            {
-                return connection.Find<T>(pk);
-            }
             TableMapping mapping = connection.GetMapping<T>();
-            TableMapping.Column column = mapping.FindColumnWithPropertyName(key.Name);
-            string query = "select * from \"" + mapping.TableName + "\" where \"" + column.Name + "\" = ? limit 1";
-            List<T> rows = connection.Query<T>(query, pk);
-            return rows.Count > 0 ? rows[0] : default;
+            PropertyInfo key = typeof(T).GetProperties().First(p => p.IsDefined(typeof(PrimaryKeyAttribute)));
+            string column = mapping.FindColumnWithPropertyName(key.Name).Name;
+            return connection.Query<T>("select * from \"" + mapping.TableName + "\" where \"" + column + "\" = ? limit 1", pk).FirstOrDefault();
         }
 
         public TableMapping GetMapping<T>()
@@ -54,18 +49,6 @@ namespace SQLite4Unity3d
         public void Dispose()
         {
             connection.Dispose();
-        }
-
-        private static PropertyInfo FindKeyProperty(Type type)
-        {
-            foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
-            {
-                if (property.IsDefined(typeof(PrimaryKeyAttribute), true))
-                {
-                    return property;
-                }
-            }
-            return null;
         }
     }
 }

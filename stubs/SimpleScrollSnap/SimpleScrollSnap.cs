@@ -23,10 +23,6 @@ namespace DanielLochner.Assets.SimpleScrollSnap
         private readonly List<RectTransform> panels = new List<RectTransform>();
         private int centeredPanel;
 
-        public int CenteredPanel => centeredPanel;
-
-        public int NumberOfPanels => panels.Count;
-
         /// <summary>
         /// Takes Content's children as the panels and centres StartingPanel without raising
         /// OnPanelCentered. Called by Unity and by scripts; a second call changes nothing unless
@@ -34,10 +30,6 @@ namespace DanielLochner.Assets.SimpleScrollSnap
         /// </summary>
         public void Start()
         {
-            if (Content == null)
-            {
-                return;
-            }
             if (initialized && Content.childCount == panels.Count)
             {
                 return;
@@ -47,7 +39,7 @@ namespace DanielLochner.Assets.SimpleScrollSnap
             {
                 panels.Add((RectTransform)child);
             }
-            centeredPanel = panels.Count == 0 ? 0 : Mathf.Clamp(StartingPanel, 0, panels.Count - 1);
+            centeredPanel = StartingPanel;
             Centre(centeredPanel);
             initialized = true;
         }
@@ -58,10 +50,6 @@ namespace DanielLochner.Assets.SimpleScrollSnap
         /// </summary>
         public void GoToPanel(int index)
         {
-            if (!initialized)
-            {
-                Start();
-            }
             if (index < 0 || index >= panels.Count)
             {
                 return;
@@ -77,7 +65,7 @@ namespace DanielLochner.Assets.SimpleScrollSnap
 
         private void Centre(int index)
         {
-            if (index < panels.Count && panels[index] != null)
+            if (index < panels.Count)
             {
                 Vector2 panel = panels[index].anchoredPosition;
                 Content.anchoredPosition = new Vector2(0f - panel.x, 0f - panel.y);
