@@ -92,7 +92,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             }
             if (type == typeof(AudioClip))
             {
-                return new AudioClip(entry.Address, (float)entry.Length);
+                return new AudioClip(entry.Address);
             }
             if (type == typeof(TextAsset))
             {

@@ -14,11 +14,7 @@ namespace TMPro
         [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
+        public OnChangeEvent onValueChanged => m_OnValueChanged;
 
         public string text
         {

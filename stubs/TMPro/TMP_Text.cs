@@ -10,7 +10,7 @@ namespace TMPro
         [SerializeField] private float m_fontSize = 36;
         [SerializeField] private FontStyles m_fontStyle;
 
-        public virtual string text
+        public string text
         {
             get { return m_text; }
             set { m_text = value; }

@@ -18,10 +18,6 @@ namespace UnityEngine.UI
             set { m_Content = value; }
         }
 
-        public ScrollRectEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
+        public ScrollRectEvent onValueChanged => m_OnValueChanged;
     }
 }

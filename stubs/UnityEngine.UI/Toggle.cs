@@ -14,11 +14,7 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-        public ToggleEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
+        public ToggleEvent onValueChanged => m_OnValueChanged;
 
         public bool isOn
         {
@@ -31,11 +27,6 @@ namespace UnityEngine.UI
                     m_OnValueChanged.Invoke(value);
                 }
             }
-        }
-
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            m_IsOn = value;
         }
 
         public void OnPointerClick(PointerEventData eventData)

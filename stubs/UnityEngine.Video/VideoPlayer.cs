@@ -31,8 +31,6 @@ namespace UnityEngine.Video
 
         public bool isPlaying { get; private set; }
 
-        public bool isPaused { get; private set; }
-
         public void Play()
         {
             if (m_Clip == null)
@@ -40,22 +38,16 @@ namespace UnityEngine.Video
                 return;
             }
             isPlaying = true;
-            isPaused = false;
         }
 
         public void Pause()
         {
-            if (isPlaying)
-            {
-                isPlaying = false;
-                isPaused = true;
-            }
+            isPlaying = false;
         }
 
         public void Stop()
         {
             isPlaying = false;
-            isPaused = false;
             time = 0;
         }
 

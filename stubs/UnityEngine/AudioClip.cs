@@ -1,14 +1,11 @@
-// Stand-in for Unity's AudioClip: no sound, only a name and a length in seconds.
+// Stand-in for Unity's AudioClip: no sound, only a name.
 namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; }
-
-        public AudioClip(string name, float length)
+        public AudioClip(string name)
         {
             this.name = name;
-            this.length = length;
         }
     }
 }

@@ -13,12 +13,10 @@ namespace UnityEngine
         private float resumeTime;
         private Func<bool> waitUntil;
 
-        internal MonoBehaviour Owner { get; }
         internal bool Done { get; private set; }
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        internal Coroutine(IEnumerator routine)
         {
-            Owner = owner;
             stack.Push(routine);
         }
 

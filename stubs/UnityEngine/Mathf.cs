@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         public static int Min(int a, int b) => a < b ? a : b;
 
-        public static float Min(float a, float b) => a < b ? a : b;
-
         public static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
 
         public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);

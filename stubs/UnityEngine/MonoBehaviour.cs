@@ -19,7 +19,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            Coroutine coroutine = new Coroutine(this, routine);
+            Coroutine coroutine = new Coroutine(routine);
             coroutines.Add(coroutine);
             Player.StartCoroutine(coroutine);
             return coroutine;

@@ -61,11 +61,6 @@ namespace UnityEngine
             return ReferenceEquals(o, null) || o.destroyed;
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Cloner.Clone(original, parent);

@@ -28,9 +28,9 @@ namespace UnityEngine
             }
         }
 
-        public static string GetString(string key, string defaultValue = "")
+        public static string GetString(string key)
         {
-            return Values.TryGetValue(key, out string value) ? value : defaultValue;
+            return Values.TryGetValue(key, out string value) ? value : "";
         }
 
         public static void SetString(string key, string value)
@@ -52,7 +52,7 @@ namespace UnityEngine
             }
         }
 
-        public static void Save()
+        private static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));

@@ -17,17 +17,7 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
-        }
-
-        public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (ReferenceEquals(newParent, parentTransform))
             {
@@ -47,11 +37,6 @@ namespace UnityEngine
             newParent?.children.Add(this);
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (parentTransform == null)
@@ -66,18 +51,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public Transform Find(string childName)
-        {
-            foreach (Transform child in children)
-            {
-                if (child.name == childName)
-                {
-                    return child;
-                }
-            }
-            return null;
         }
 
         /// <summary>

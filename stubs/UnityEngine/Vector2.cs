@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
 
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);

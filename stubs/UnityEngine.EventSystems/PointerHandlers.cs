@@ -1,21 +1,17 @@
 // Stand-ins for Unity's pointer event handler interfaces; the player delivers taps through them.
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
+    public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
     }
 
-    public interface IPointerEnterHandler : IEventSystemHandler
+    public interface IPointerEnterHandler
     {
         void OnPointerEnter(PointerEventData eventData);
     }
 
-    public interface IPointerExitHandler : IEventSystemHandler
+    public interface IPointerExitHandler
     {
         void OnPointerExit(PointerEventData eventData);
     }
