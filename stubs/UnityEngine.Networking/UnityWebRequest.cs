@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityWebRequest: real HTTP through one shared HttpClient. The transfer runs
 // on the thread pool and only leaves its outcome in a field; the main thread takes it over when it
-// next looks at isDone or when the player polls its busy checks.
+// next looks at isDone. Whoever waits for a request (a coroutine, an Addressables operation) keeps
+// the player busy meanwhile.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,9 +28,6 @@ namespace UnityEngine.Networking
         {
             Timeout = Timeout.InfiniteTimeSpan
         };
-
-        private static readonly List<UnityWebRequest> inFlight = new List<UnityWebRequest>();
-        private static readonly Func<bool> busyCheck = PollInFlight;
 
         private readonly string method;
         private readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
@@ -120,14 +118,6 @@ namespace UnityEngine.Networking
             {
                 cancellation.CancelAfter(TimeSpan.FromSeconds(timeout));
             }
-            lock (inFlight)
-            {
-                inFlight.Add(this);
-            }
-            if (!Player.BusyChecks.Contains(busyCheck))
-            {
-                Player.BusyChecks.Add(busyCheck);
-            }
             CancellationToken token = cancellation.Token;
             Task.Run(() => TransferAsync(message, token));
             return new UnityWebRequestAsyncOperation(this);
@@ -211,27 +201,6 @@ namespace UnityEngine.Networking
                 downloadHandler.data = final.Body;
             }
             cancellation.Dispose();
-            lock (inFlight)
-            {
-                inFlight.Remove(this);
-            }
-        }
-
-        private static bool PollInFlight()
-        {
-            UnityWebRequest[] requests;
-            lock (inFlight)
-            {
-                requests = inFlight.ToArray();
-            }
-            foreach (UnityWebRequest request in requests)
-            {
-                request.Poll();
-            }
-            lock (inFlight)
-            {
-                return inFlight.Count > 0;
-            }
         }
 
         private sealed record Outcome(Result Result, long Code, string Error, byte[] Body);
