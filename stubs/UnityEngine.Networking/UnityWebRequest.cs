@@ -34,7 +34,8 @@ namespace UnityEngine.Networking
         private CancellationTokenSource cancellation;
         private bool done;
 
-        // Written by the worker, each once it is complete; read by the main thread.
+        // Written by the worker (outcome once, at the end; the byte counts as data arrives) and
+        // read by the main thread.
         private volatile Outcome outcome;
         private long receivedBytes;
         private long expectedBytes;
