@@ -37,6 +37,7 @@ namespace PRIBEVIA.Tests
             try
             {
                 Shell = Program.Start(data, scene);
+                Assert.DoesNotContain(Log, line => line.StartsWith("Exception:"));
             }
             finally
             {
@@ -85,6 +86,7 @@ namespace PRIBEVIA.Tests
             try
             {
                 string output = Shell.Run(command);
+                Assert.DoesNotContain(Log, line => line.StartsWith("Exception:"));
                 Assert.DoesNotContain("not found:", output);
                 Assert.DoesNotContain("not shown:", output);
                 return output;
