@@ -44,7 +44,9 @@ namespace PRIBEVIA.Player
             PrintLayoutScreen print = Node<PrintLayoutScreen>("PrintLayoutScreen", screens, false);
             BasicScreen basics = Node<BasicScreen>("BasicScreen", screens, false);
             InformationScreen information = Node<InformationScreen>("InformationScreen", screens, false);
-            MenuOverlayScreen menu = Node<MenuOverlayScreen>("Menu", screens, false);
+            // Active but slid out, as the menu starts in the scene: closed, yet its buttons are
+            // found when the first screen refreshes their icons.
+            MenuOverlayScreen menu = Node<MenuOverlayScreen>("Menu", screens, true, MenuWidth, 900);
             InfoOverlay info = Node<InfoOverlay>("InfoOverlay", screens, false);
             Set(info, "text", Text("Text", info.transform));
             Set(handler, ("startScreen", start), ("infoOverlay", info));
@@ -359,8 +361,9 @@ namespace PRIBEVIA.Player
         private static (ListOverlay, AddGestureItemMenu) BuildMenu(MenuOverlayScreen menu, ScreenHandler handler, Prefabs prefabs, SignLanguageScreen signs, MetacomScreen metacom,
             VideoScreenAlphabet alphabet, VideoScreenPMS pms, BasicScreen basics, InformationScreen information, MyListScreen myList, PrintLayoutScreen print)
         {
-            Image background = Picture("Background", menu.transform);
-            Transform panel = Node("Panel", menu.transform, true, MenuWidth, 900).transform;
+            Image background = Picture("Background", menu.transform, false);
+            RectTransform panel = (RectTransform)Node("Panel", menu.transform, true, MenuWidth, 900).transform;
+            panel.anchoredPosition = new Vector2(MenuWidth, 0);
 
             NavigationMenuContent navigation = Node<NavigationMenuContent>("Navigation", panel, true, MenuWidth, 900);
             RectTransform navigationRect = (RectTransform)navigation.transform;
@@ -429,7 +432,7 @@ namespace PRIBEVIA.Player
                 ("bgImage", background),
                 ("menuContents", new List<MenuOverlayContent> { navigation, lists, addItem }),
                 ("myListOverlay", lists),
-                ("slidePanel", (RectTransform)panel));
+                ("slidePanel", panel));
             return (lists, addItem);
         }
 

@@ -35,7 +35,7 @@ namespace PRIBEVIA
                     {
                         // Looked up once from the image's parent and then cached. The text must be
                         // a child of the button that holds the image.
-                        _btnText = image.transform.parent.GetComponentInChildren<TMP_Text>(true);
+                        _btnText = image.transform.parent.GetComponentInChildren<TMP_Text>();
                     }
                     return _btnText;
                 }

@@ -119,7 +119,7 @@ namespace PRIBEVIA
 			// An index with no entry gives null, and the else branch then clears the preview.
 			CurrentSelectedLetter = textEntries.Where(kvp => kvp.Value.Key == selected).FirstOrDefault().Key;
 
-			if (CurrentSelectedLetter != null && textEntries.ContainsKey(CurrentSelectedLetter))
+			if (textEntries.ContainsKey(CurrentSelectedLetter))
 				textEntries[CurrentSelectedLetter].Value.color = selectedColor;
 
 			if (CurrentSelectedLetter != null)

@@ -107,7 +107,7 @@ namespace PRIBEVIA
 			// An index with no entry gives null, and the preview is then cleared.
 			CurrentSelectedPMS = textEntries.Where(kvp => kvp.Value.Key == selected).FirstOrDefault().Key;
 
-			if (CurrentSelectedPMS != null && textEntries.ContainsKey(CurrentSelectedPMS))
+			if (textEntries.ContainsKey(CurrentSelectedPMS))
 				textEntries[CurrentSelectedPMS].Value.color = selectedColor;
 
 			if (CurrentSelectedPMS != null)

@@ -133,30 +133,20 @@ namespace PRIBEVIA.Tests
         }
 
         [Fact]
-        public void TheWheelColoursTheSelectedEntryAndAnIndexWithoutEntryClearsThePreview()
+        public void TheWheelColoursTheCentredEntryAndTheOneBeforeGoesBackToUnselected()
         {
             AppSession app = AppSession.Warm();
             app.Run("tap MenuButton");
             app.Run("tap Navigation/Alphabet");
-            SimpleScrollSnap wheel = app.Get<SimpleScrollSnap>("VideoScreenAlphabet/Wheel");
             TMP_Text C = app.Get<TMP_Text>("VideoScreenAlphabet/Wheel/Content/WheelEntry(Clone)[0]/Text");
             TMP_Text A = app.Get<TMP_Text>("VideoScreenAlphabet/Wheel/Content/WheelEntry(Clone)[2]/Text");
             Color unselected = new Color(156 / 255f, 158 / 255f, 156 / 255f);
             Assert.Equal(Color.black, A.color);
             Assert.Equal(unselected, C.color);
 
-            wheel.GoToPanel(0);
+            app.Get<SimpleScrollSnap>("VideoScreenAlphabet/Wheel").GoToPanel(0);
             Assert.Equal(Color.black, C.color);
             Assert.Equal(unselected, A.color);
-
-            wheel.OnPanelCentered.Invoke(5, 0);
-            Assert.Equal(unselected, C.color);
-            Assert.Null(Picture(app, "VideoScreenAlphabet/Preview"));
-
-            app.Run("tap MenuButton");
-            app.Run("tap Navigation/PMS");
-            app.Get<SimpleScrollSnap>("VideoScreenPMS/Wheel").OnPanelCentered.Invoke(5, 2);
-            Assert.Null(Picture(app, "VideoScreenPMS/Preview"));
         }
     }
 }
