@@ -60,10 +60,12 @@ namespace PRIBEVIA.Player
             (ListOverlay lists, AddGestureItemMenu addItem) = BuildMenu(menu, handler, prefabs, signs, metacom, alphabet, pms, basics, information, myList, print);
             BuildBrowsing(signs, handler, prefabs, prefabs.GestureCell, signVideo, false, true);
             BuildBrowsing(metacom, handler, prefabs, prefabs.MetacomCell, metacomVideo, true, false);
-            BuildVideoScreen(signVideo, handler, menu, lists, true);
-            BuildVideoScreen(metacomVideo, handler, menu, lists, true);
-            BuildWheel(BuildVideoScreen(alphabet, handler, menu, lists, true), alphabet, prefabs);
-            BuildWheel(BuildVideoScreen(pms, handler, menu, lists, true), pms, prefabs);
+            foreach (VideoScreen video in new VideoScreen[] { signVideo, metacomVideo, alphabet, pms })
+            {
+                BuildVideoScreen(video, handler, menu, lists);
+            }
+            BuildWheel(alphabet, prefabs);
+            BuildWheel(pms, prefabs);
             BuildMyList(myList, handler, prefabs, menu, lists, addItem, signVideo);
             BuildPrint(print, handler, prefabs, addItem, searchBar.gameObject);
             Text("Text", basics.transform, "Grundlagen der Gebärdensprache");
@@ -286,7 +288,7 @@ namespace PRIBEVIA.Player
                 (barrierFree ? "categoryScrollView" : "categoryGestureScrollView", categories));
         }
 
-        private static (Transform footer, VideoScreen screen) BuildVideoScreen(VideoScreen screen, ScreenHandler handler, MenuOverlayScreen menu, ListOverlay lists, bool filters)
+        private static void BuildVideoScreen(VideoScreen screen, ScreenHandler handler, MenuOverlayScreen menu, ListOverlay lists)
         {
             Transform t = screen.transform;
             Back(t, handler);
@@ -335,20 +337,16 @@ namespace PRIBEVIA.Player
                 ("title", title.gameObject),
                 ("zoomButton", zoom),
                 ("downloadButton", copy));
-            if (filters)
-            {
-                (FilterToggleButton all, FilterToggleButton text, FilterToggleButton sign) = Filters(t);
-                Set(screen, ("filterButtonAll", all), ("filterButtonText", text), ("filterButtonGestureOnly", sign));
-            }
-            return (t, screen);
+            (FilterToggleButton all, FilterToggleButton text, FilterToggleButton sign) = Filters(t);
+            Set(screen, ("filterButtonAll", all), ("filterButtonText", text), ("filterButtonGestureOnly", sign));
         }
 
         /// <summary>
         /// The alphabet or PMS wheel: one entry per sign under the wheel's content.
         /// </summary>
-        private static void BuildWheel((Transform parent, VideoScreen screen) built, VideoScreen screen, Prefabs prefabs)
+        private static void BuildWheel(VideoScreen screen, Prefabs prefabs)
         {
-            SimpleScrollSnap wheel = Node<SimpleScrollSnap>("Wheel", built.parent, true, 200, 600);
+            SimpleScrollSnap wheel = Node<SimpleScrollSnap>("Wheel", screen.transform, true, 200, 600);
             RectTransform content = (RectTransform)Node("Content", wheel.transform, true, 200, 600).transform;
             wheel.Content = content;
             Set(screen,
