@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TenEyes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -178,7 +177,7 @@ namespace PRIBEVIA
                 Texture2D texture = item.Texture;
                 content.Items.Add(new PDFContentObject.Item
                 {
-                    Picture = texture != null ? texture.duplicateTexture().EncodeToPNG() : null,
+                    Picture = texture != null ? texture.EncodeToPNG() : null,
                     Name = item.Gesture.GestureData.FormattedName
                 });
             }
