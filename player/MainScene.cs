@@ -70,7 +70,7 @@ namespace PRIBEVIA.Player
             BuildPrint(print, handler, prefabs, addItem, searchBar.gameObject);
             Text("Text", basics.transform, "Grundlagen der Gebärdensprache");
             Back(basics.transform, handler);
-            BuildInformation(information, handler);
+            BuildInformation(information, handler, toast);
             return root;
         }
 
@@ -503,7 +503,7 @@ namespace PRIBEVIA.Player
             Button("CreatePDF", controls, "PDF erstellen", screen.CreatePDF);
         }
 
-        private static void BuildInformation(InformationScreen screen, ScreenHandler handler)
+        private static void BuildInformation(InformationScreen screen, ScreenHandler handler, ToastMessage toast)
         {
             Transform t = screen.transform;
             Back(t, handler);
@@ -511,7 +511,7 @@ namespace PRIBEVIA.Player
             LicenseKeyEntry licence = Node<LicenseKeyEntry>("Licence", t);
             Set(licence,
                 ("keyInput", Node<TMP_InputField>("Key", licence.transform)),
-                ("statusText", Text("Status", licence.transform)));
+                ("toastMessage", toast));
             Button("Activate", licence.transform, "Lizenz aktivieren", licence.OnActivatePressed);
         }
     }

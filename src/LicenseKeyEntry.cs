@@ -9,31 +9,24 @@ namespace PRIBEVIA
     public class LicenseKeyEntry : MonoBehaviour
     {
         [SerializeField] private TMP_InputField keyInput;
-        [SerializeField] private TMP_Text statusText;
+        [SerializeField] private ToastMessage toastMessage;
 
         public void OnActivatePressed()
         {
-            string key = keyInput.text.Trim();
-            if (string.IsNullOrEmpty(key))
-            {
-                statusText.text = "Bitte einen Lizenzschlüssel eingeben";
-                return;
-            }
-
-            statusText.text = "Lizenz wird aktiviert";
-            CoreData.Instance.LicenseManager.ClaimLicenseAsync(key, OnLicenseClaimed);
+            CoreData.Instance.LicenseManager.ClaimLicenseAsync(keyInput.text, OnLicenseClaimed);
         }
 
         private void OnLicenseClaimed(ResponseCodeEnum code, LicenseData license)
         {
             if (code == ResponseCodeEnum.Success)
             {
-                statusText.text = "Lizenz aktiviert";
+                CoreData.Instance.LicenseManager.WritePlayerPrefsLicense(license);
+                toastMessage.ShowMessage("Lizenz aktiviert, gültig bis " + license.LicenseEndDate.ToString("dd.MM.yyyy"));
             }
             else
             {
                 Debug.LogWarning("LicenseKeyEntry.OnLicenseClaimed(): licence not activated: " + code);
-                statusText.text = "Lizenz konnte nicht aktiviert werden (" + code + ")";
+                toastMessage.ShowMessage("Lizenz konnte nicht aktiviert werden (" + code + ")");
             }
         }
     }

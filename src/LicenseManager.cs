@@ -69,6 +69,19 @@ namespace PRIBEVIA
 
         private void Awake()
         {
+            PlayerPrefsLicenseData stored = CheckLocalLicense();
+            if (stored == null)
+            {
+                return;
+            }
+
+            License = stored.licenseData;
+            if (DateTime.Parse(stored.expiryDateString) < DateTime.Now)
+            {
+                Debug.Log($"LicenseManager.Awake(): stored license needs verification since {stored.expiryDateString}");
+                License.NeedsVerification = true;
+                CheckLicenseAsync(License.LicenseKey, null);
+            }
         }
 
 
@@ -99,8 +112,8 @@ namespace PRIBEVIA
 
             if (result.responseCode == ResponseCodeEnum.Success)
             {
-                OnLicenseActivated?.Invoke();
                 License = new LicenseData(licenseKey, result.expireDate);
+                OnLicenseActivated?.Invoke();
                 Debug.Log($"Claimed license: {License.LicenseEndDateString}");
             }
 

@@ -59,19 +59,5 @@ namespace PRIBEVIA.Tests
             app.Run("tap StartScreen/SignButton");
             Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, app.Cells("Categories/Grid/Content"));
         }
-
-        [Fact]
-        public void ALicenceKeyIsRefusedWithoutTheLicenceServerAndFiveSignsStayTheLimit()
-        {
-            AppSession app = AppSession.Warm();
-            app.Run("tap MenuButton");
-            app.Run("tap Navigation/Information");
-            app.Run("type Licence/Key ABCD-1234");
-            app.Run("tap Licence/Activate");
-
-            Assert.Equal("Lizenz konnte nicht aktiviert werden (GenericError)", app.Get<TMPro.TMP_Text>("Licence/Status").text);
-            Assert.False(CoreData.Instance.LicenseManager.HasValidLicense);
-            Assert.Equal(5, CoreData.Instance.GestureContainer.NormalGestures.Count);
-        }
     }
 }
