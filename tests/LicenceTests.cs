@@ -67,7 +67,7 @@ namespace PRIBEVIA.Tests
         [Fact]
         public void AWrittenLicenceIsStoredForThirtyDaysOrUntilItsEndIfSooner()
         {
-            LicenseManager manager = StartWithStoredLicence(DateTime.Now, DateTime.Now);
+            LicenseManager manager = StartWithStoredLicence(DateTime.Now.AddDays(60), DateTime.Now.AddDays(10));
             DateTime soon = DateTime.Now.AddDays(5);
             manager.WritePlayerPrefsLicense(new LicenseData("ABCD-1234", soon.ToString(Format)));
             Assert.Equal(soon.ToString(), manager.CheckLocalLicense().expiryDateString);
