@@ -383,12 +383,12 @@ namespace PRIBEVIA.Player
                     });
                 }
             }
-            MenuButton("Signs", "Gebärden", signs, navigation.OnSignButtonPressed);
-            MenuButton("Metacom", "METACOM", metacom, navigation.OnMetacomButtonPressed);
-            MenuButton("Alphabet", "Fingeralphabet", alphabet, navigation.OnAlphabetButtonPressed);
-            MenuButton("PMS", "PMS", pms, navigation.OnPMSButtonPressed);
-            MenuButton("Basics", "Grundlagen", basics, navigation.OnBasicsButtonPressed);
-            MenuButton("Information", "Informationen", information, navigation.OnInformationButtonPressed);
+            MenuButton("Signs", "Gebärden", signs, navigation.OnSignButtonPressed, menu.CloseMenu);
+            MenuButton("Metacom", "METACOM", metacom, navigation.OnMetacomButtonPressed, menu.CloseMenu);
+            MenuButton("Alphabet", "Fingeralphabet", alphabet, navigation.OnAlphabetButtonPressed, menu.CloseMenu);
+            MenuButton("PMS", "PMS", pms, navigation.OnPMSButtonPressed, menu.CloseMenu);
+            MenuButton("Basics", "Grundlagen", basics, navigation.OnBasicsButtonPressed, menu.CloseMenu);
+            MenuButton("Information", "Informationen", information, navigation.OnInformationButtonPressed, menu.CloseMenu);
             MenuButton("MyLists", "Eigene Listen", myList, () => lists.SetType((int)ListOverlay.ListOverlayType.GestureList), () => menu.ShowContent((int)MenuOverlayContent.ContentType.ListOverlay));
             MenuButton("PrintLayouts", "Druckvorlagen", print, () => lists.SetType((int)ListOverlay.ListOverlayType.PrintLayout), () => menu.ShowContent((int)MenuOverlayContent.ContentType.ListOverlay));
             Button("Close", navigation.transform, "Schließen", menu.OnBackButtonPushed);

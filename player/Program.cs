@@ -35,7 +35,7 @@ namespace PRIBEVIA.Player
                 {
                     break;
                 }
-                Console.Out.Write(output);
+                Console.Out.Write(output.Length == 0 || output.EndsWith('\n') ? output : output + Environment.NewLine);
             }
             return 0;
         }

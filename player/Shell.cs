@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using DanielLochner.Assets.SimpleScrollSnap;
+using HowTungTung;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,8 +13,8 @@ using UnityEngine.UI;
 namespace PRIBEVIA.Player
 {
     /// <summary>
-    /// The commands of the player: tap PATH, type PATH TEXT, screen, quit. After each command the
-    /// frames run until nothing is pending.
+    /// The commands of the player: tap PATH, type PATH TEXT, swipe PATH, wait SECONDS, screen, quit.
+    /// After each command the frames run until nothing is pending.
     /// A PATH is names joined by "/": the first one is any active object of that name, each next
     /// one a child by name, by "name[i]" (the i-th child of that name) or by the text it shows.
     /// </summary>
@@ -50,6 +52,12 @@ namespace PRIBEVIA.Player
                     break;
                 case "type":
                     output = Type(rest);
+                    break;
+                case "swipe":
+                    output = Swipe(rest);
+                    break;
+                case "wait":
+                    output = Wait(rest);
                     break;
                 default:
                     return "unknown command: " + parts[0];
@@ -95,6 +103,48 @@ namespace PRIBEVIA.Player
                 return "no input field at: " + path;
             }
             input.text = text;
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The engine's part of a swipe on a scroll-snap wheel: the wheel centres the entry at path.
+        /// </summary>
+        private string Swipe(string path)
+        {
+            GameObject entry = Find(path);
+            if (entry == null)
+            {
+                return "not found: " + path;
+            }
+            if (!entry.activeInHierarchy)
+            {
+                return "not shown: " + path;
+            }
+            Transform content = entry.transform.parent;
+            SimpleScrollSnap wheel = content?.parent?.GetComponent<SimpleScrollSnap>();
+            if (wheel == null || wheel.Content != content)
+            {
+                return "not a wheel entry: " + path;
+            }
+            wheel.GoToPanel(content.Cast<Transform>().ToList().IndexOf(entry.transform));
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Lets that much real time pass with frames running, as while the user watches.
+        /// </summary>
+        private static string Wait(string seconds)
+        {
+            if (!double.TryParse(seconds, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double duration))
+            {
+                return "not a number of seconds: " + seconds;
+            }
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < duration)
+            {
+                UnityEngine.Player.Frame();
+                System.Threading.Thread.Sleep(10);
+            }
             return string.Empty;
         }
 
@@ -174,6 +224,11 @@ namespace PRIBEVIA.Player
                         break;
                     case Selectable selectable when !selectable.interactable:
                         line.Append(" [disabled]");
+                        break;
+                    case InfiniteCell cell when cell.RectTransform.sizeDelta.x > 0 && cell.RectTransform.sizeDelta.y > 0:
+                        Vector2 place = cell.RectTransform.anchoredPosition;
+                        Vector2 size = cell.RectTransform.sizeDelta;
+                        line.Append(" [column ").Append(Math.Round(place.x / size.x) + 1).Append(", row ").Append(Math.Round(-place.y / size.y) + 1).Append(']');
                         break;
                 }
             }

@@ -123,19 +123,6 @@ namespace PRIBEVIA.Tests
             return go != null && go.activeInHierarchy;
         }
 
-        /// <summary>
-        /// Lets real time pass with frames running, for what a clip or an animation does over time.
-        /// </summary>
-        public void Wait(float seconds)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (clock.Elapsed.TotalSeconds < seconds)
-            {
-                UnityEngine.Player.Frame();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
         private static int Server()
         {
             if (server == null)

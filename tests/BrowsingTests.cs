@@ -91,6 +91,7 @@ namespace PRIBEVIA.Tests
 
             app.Run("tap MenuButton");
             app.Run("tap Navigation/Metacom");
+            app.Run("tap MenuButton");
             app.Run("tap Navigation/Signs");
             Assert.Equal(new[] { "Alle Gebärden A-Z", "Alltag", "Familie", "Tiere" }, app.Cells("SignLanguageScreen/" + CategoryGrid));
         }
@@ -119,11 +120,13 @@ namespace PRIBEVIA.Tests
         {
             AppSession app = AppSession.Warm();
             app.Run("tap StartScreen/SignButton");
-            app.Run("tap MenuButton");
             foreach ((string button, string screen) in new[] { ("Metacom", "MetacomScreen"), ("Alphabet", "VideoScreenAlphabet"), ("PMS", "VideoScreenPMS"), ("Basics", "BasicScreen"), ("Information", "InformationScreen") })
             {
+                app.Run("tap MenuButton");
                 app.Run("tap Navigation/" + button);
                 Assert.True(app.Shown(screen));
+                Assert.False(app.Shown("Menu"));
+                app.Run("tap MenuButton");
                 Assert.Contains("[picture " + button + "_icon_active]", app.Screen);
                 Assert.Single(app.Screen.Split('\n'), l => l.Contains("_icon_active"));
             }
@@ -151,11 +154,12 @@ namespace PRIBEVIA.Tests
             Assert.Equal(new[] { "hund", "katze", "mama", "mutter", "guten_morgen" }, grid.cellList.Select(c => ((Gesture)c.CellData.data).GestureData.id));
             Assert.Equal(new Vector2(0, -400), grid.cellList[3].RectTransform.anchoredPosition);
 
-            test.TestSetIndex(4);
+            app.Run("tap LastCell");
             Assert.Equal(100, grid.scrollRect.content.anchoredPosition.y);
 
-            test.SetColumnCount(4);
-            Assert.Equal(new Vector2(0, -300), grid.cellList[4].RectTransform.anchoredPosition);
+            app.Run("tap Columns4");
+            Assert.Contains("Cell(Clone) [column 4, row 1]", app.Screen);
+            Assert.Contains("Cell(Clone) [column 1, row 2]", app.Screen);
             Assert.Throws<KeyNotFoundException>(() => test.SetColumnCount(5));
         }
 

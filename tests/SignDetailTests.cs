@@ -1,4 +1,3 @@
-using DanielLochner.Assets.SimpleScrollSnap;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,7 +62,7 @@ namespace PRIBEVIA.Tests
             Assert.False(app.Shown(Video + "/FooterPaused"));
             Assert.False(app.Shown(Video + "/Preview"));
 
-            app.Wait(1.5f);
+            app.Run("wait 1.5");
             Assert.True(app.Shown(Video + "/FooterPaused"));
             Assert.False(app.Shown(Video + "/FooterPlaying"));
             Assert.True(app.Shown(Video + "/Preview"));
@@ -96,7 +95,7 @@ namespace PRIBEVIA.Tests
             Assert.Equal(new[] { "C", "B", "A" }, app.Cells("VideoScreenAlphabet/Wheel/Content"));
             Assert.Equal("buchstabe_a_img", Picture(app, "VideoScreenAlphabet/Preview"));
 
-            app.Get<SimpleScrollSnap>("VideoScreenAlphabet/Wheel").GoToPanel(0);
+            app.Run("swipe VideoScreenAlphabet/Wheel/Content/C");
             Assert.Equal("buchstabe_c_img", Picture(app, "VideoScreenAlphabet/Preview"));
             Assert.Equal("buchstabe_c_mtc", Picture(app, "VideoScreenAlphabet/Metacom"));
 
@@ -104,7 +103,7 @@ namespace PRIBEVIA.Tests
             app.Run("tap Navigation/PMS");
             Assert.Equal(new[] { "Bitte", "Nein", "Ja" }, app.Cells("VideoScreenPMS/Wheel/Content"));
             Assert.Equal("pms_ja_img", Picture(app, "VideoScreenPMS/Preview"));
-            app.Get<SimpleScrollSnap>("VideoScreenPMS/Wheel").GoToPanel(0);
+            app.Run("swipe VideoScreenPMS/Wheel/Content/Bitte");
             Assert.Equal("pms_bitte_img", Picture(app, "VideoScreenPMS/Preview"));
         }
 
@@ -144,7 +143,7 @@ namespace PRIBEVIA.Tests
             Assert.Equal(Color.black, A.color);
             Assert.Equal(unselected, C.color);
 
-            app.Get<SimpleScrollSnap>("VideoScreenAlphabet/Wheel").GoToPanel(0);
+            app.Run("swipe VideoScreenAlphabet/Wheel/Content/C");
             Assert.Equal(Color.black, C.color);
             Assert.Equal(unselected, A.color);
         }
