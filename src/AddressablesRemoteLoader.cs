@@ -302,6 +302,11 @@ namespace PRIBEVIA
         {
             foreach (AsyncOperationHandle handle in handles)
             {
+                // Assets loaded through AddressablesHandler stay; it releases them in UnloadAsset.
+                if (handle.Result is UnityEngine.Object)
+                {
+                    continue;
+                }
                 if (!handle.IsDone)
                 {
                     Debug.LogWarning("AsyncOperationHandle not completed yet. Releasing anyway!");

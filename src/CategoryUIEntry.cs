@@ -2,6 +2,7 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using TenEyes;
+using TenEyes.Models;
 
 namespace PRIBEVIA
 {
@@ -39,9 +40,16 @@ namespace PRIBEVIA
 
             // Barrier-free categories show their Metacom image, others the sign image.
             string id = IsBarrierfreeCategory ? Category.MetacomImageID : Category.SignImageID;
+            ICellData requestedData = currentData;
 
             Singleton<CoreData>.Instance.Addressables.LoadAsset<Sprite>(id, (img) =>
             {
+                // A cell destroyed or given other data meanwhile keeps what it shows now.
+                if (this == null || currentData != requestedData)
+                {
+                    return;
+                }
+
                 if (img == null && Singleton<CoreData>.Instance.LogLoadingErrors)
                 {
                     Debug.LogError("Couldn't load category image with id: " + id);

@@ -188,10 +188,9 @@ namespace PRIBEVIA
 				// Set a timeout in seconds
 				request.timeout = 7;
 				yield return request.SendWebRequest();
-				// A version response counts as usable only on HTTP 200 without a protocol error,
-				// or on a 403 protocol error; any other status, or a connection error, leaves the
-				// web version at "0". The 403 case still reads the body text as the version.
-				if (request.result == UnityWebRequest.Result.ConnectionError || !((request.result == UnityWebRequest.Result.ProtocolError && request.responseCode == 403) || (request.result != UnityWebRequest.Result.ProtocolError && request.responseCode == 200)))
+				// A version response counts as usable only on HTTP 200 without a protocol error; any
+				// other status, or a connection error, leaves the web version at "0".
+				if (request.result == UnityWebRequest.Result.ConnectionError || !(request.result != UnityWebRequest.Result.ProtocolError && request.responseCode == 200))
 				{
 					Debug.LogWarning("Cannot get database version from webserver");
 				}
@@ -227,10 +226,9 @@ namespace PRIBEVIA
 					request2.timeout = 7; 
 					yield return request2.SendWebRequest();
 
-					// A failed download leaves localVersion unchanged, yet path below still points
-					// at the cache file, which may not exist; SQLite would then open a new empty
-					// database there.
-					if (request2.result == UnityWebRequest.Result.ConnectionError || !((request2.result == UnityWebRequest.Result.ProtocolError && request2.responseCode == 403) || (request2.result != UnityWebRequest.Result.ProtocolError && request2.responseCode == 200)))
+					// A failed download leaves localVersion unchanged; the cache file is used if
+					// there is one, else the bundled database.
+					if (request2.result == UnityWebRequest.Result.ConnectionError || !(request2.result != UnityWebRequest.Result.ProtocolError && request2.responseCode == 200))
 					{
 						Debug.LogWarning("Cannot get database from webserver");
 					}
@@ -246,7 +244,7 @@ namespace PRIBEVIA
 						localVersion = webVersion;
 					}
 				}
-				path = localDatabasePath;
+				path = File.Exists(localDatabasePath) ? localDatabasePath : backupPath;
 			}
 			// create database connection
 			_connection = new SQLiteConnection(path);

@@ -188,7 +188,8 @@ namespace PRIBEVIA
 
                 if (gesture.Holdback)
                 {
-                    holdbacks.Add(new Gesture(gesture, category, synonyms, compositions));
+                    if (!holdbacks.Any(h => h.GestureData.id == gesture.id))
+                        holdbacks.Add(new Gesture(gesture, category, synonyms, compositions));
                 }
 
                 else

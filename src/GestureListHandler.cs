@@ -158,12 +158,12 @@ namespace PRIBEVIA
                 return loadedLists[gestureListKey];
             }
 
-            // Unlike LoadListFromPlayerPrefs, a newly created list is saved at once. Its name is
-            // still not registered, so ListExists stays false for it.
+            // Unlike LoadListFromPlayerPrefs, a newly created list is saved at once, and its name is
+            // registered like one made by AddNewGestureList.
             T list = JsonConvert.DeserializeObject<T>(PlayerPrefs.GetString(gestureListKey));
             if (list == null)
             {
-                list = (T)System.Activator.CreateInstance(typeof(T), gestureListKey);
+                list = AddNewGestureList(gestureListKey);
                 string gestureListJson = SerializeGestureList(list);
                 SaveGestureList(gestureListKey, gestureListJson);
             }

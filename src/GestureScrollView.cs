@@ -115,8 +115,8 @@ public class GestureScrollView : MonoBehaviour {
 	public virtual void LoadGestures(List<Pair<Gesture, bool>> gesturesToLoad = null, Action onLoadingFinished = null) {
 		// With no list given, every normal gesture is shown unzoomed, naturally sorted by id.
 		_allGesturesToShow = gesturesToLoad == null ? CoreData.Instance.GestureContainer.NormalGestures.NaturalSortById(g => g.GestureData.id).Select(g => new Pair<Gesture, bool>(g, false)).ToList() : gesturesToLoad;
-		// Callbacks pile up and are all invoked on each InitContentUI; the list is never cleared
-		// here.
+		// Callbacks of several loads before one build are all invoked by that InitContentUI; Reset
+		// clears them.
 		onLoadingFinishedCallbacks.Add(onLoadingFinished);
 		currentlyLoadingGestures = true;
 		shouldLoad = true;
@@ -145,6 +145,7 @@ public class GestureScrollView : MonoBehaviour {
 	public void Reset() {
 		RemoveAllEntries();
 		_allGesturesToShow.Clear();
+		onLoadingFinishedCallbacks.Clear();
 		currentlyLoadingGestures = false;
 		shouldLoad = false;
 		allGesturesLoaded = false;
@@ -212,9 +213,9 @@ public class GestureScrollView : MonoBehaviour {
 		// Integer division by column count, e.g. a width of 600 with 3 columns gives 200, then 196
 		// after the margin.
 		var size = (int) Content.rect.width / numColumns;
-		// Before the first layout pass the rect width can be negative; the layout is retried from
-		// Update next frame instead of sizing cells negatively.
-		if (size < 0) {
+		// Before the first layout pass the rect width can be zero or negative; the layout is retried
+		// from Update next frame instead of sizing cells negatively.
+		if (size <= 0) {
 			forceUpdateLayoutNextFrame = true;
 			Debug.LogWarning("Refresh layout next frame, has egative size");
 			return; }

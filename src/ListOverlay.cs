@@ -332,14 +332,11 @@ namespace PRIBEVIA
                     deleteButton.onClick.RemoveAllListeners();
                     deleteButton.onClick.AddListener(() =>
                     {
-                        // In the add-gesture types, no handler removes the list; only the button
-                        // is destroyed, and RefreshListEntries then recreates it from the
-                        // handler's list.
-                        if (currentOverlayType == ListOverlayType.GestureList)
+                        if (currentOverlayType == ListOverlayType.GestureList || currentOverlayType == ListOverlayType.AddGestureToList)
                         {
                             CoreData.Instance.GestureListsHandler.RemoveList(entry.Key);
                         }
-                        else if (currentOverlayType == ListOverlayType.PrintLayout)
+                        else if (currentOverlayType == ListOverlayType.PrintLayout || currentOverlayType == ListOverlayType.AddGestureToPrintLayout)
                         {
                             CoreData.Instance.PrintLayoutListsHandler.RemoveList(entry.Key);
                         }

@@ -65,18 +65,16 @@ namespace PRIBEVIA
             base.OnGetVisible();
 
             // A fresh visit always resets to the "all" filter; after going back, the first toggle
-            // that is not on gets its click replayed to re-apply a filter to the reloaded view.
+            // that is on gets its click replayed to re-apply the user's filter to the reloaded view.
             if (!Singleton<CoreData>.Instance.ScreenHandler.LastGoBack)
                 filterButtonAll.onClick?.Invoke();
-            else if (filterButtonAll != null && !filterButtonAll.isOn)
+            else if (filterButtonAll != null && filterButtonAll.isOn)
                 filterButtonAll.onClick?.Invoke();
-            else if (filterButtonGestureOnly != null && !filterButtonGestureOnly.isOn)
+            else if (filterButtonGestureOnly != null && filterButtonGestureOnly.isOn)
                 filterButtonGestureOnly.onClick?.Invoke();
-            else if (filterButtonText != null && !filterButtonText.isOn)
+            else if (filterButtonText != null && filterButtonText.isOn)
                 filterButtonText.onClick?.Invoke();
-            // These subscriptions are added on every visibility, but only two are removed on hide;
-            // the scroll listener is never removed here, so repeated visits stack extra
-            // CheckForScrollChange calls.
+            // Added on every visibility and removed again on hide.
             gestureScrollView.OnLayoutRefreshed += RefreshAddItemButtonLayout;
             gestureScrollView.InfiniteScroll.scrollRect.onValueChanged.AddListener(CheckForScrollChange);
             ContentUIEntryBase.OnSelectionTogglChanged += OnSelectionTogglChanged;
@@ -88,6 +86,7 @@ namespace PRIBEVIA
 
             ContentUIEntryBase.OnSelectionTogglChanged -= OnSelectionTogglChanged;
             gestureScrollView.OnLayoutRefreshed -= RefreshAddItemButtonLayout;
+            gestureScrollView.InfiniteScroll.scrollRect.onValueChanged.RemoveListener(CheckForScrollChange);
         }
 
         /// <summary>

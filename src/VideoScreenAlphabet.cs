@@ -78,7 +78,7 @@ namespace PRIBEVIA
 		{
 			// DestroyImmediate empties the content right away, before the new entries are added to
 			// it.
-			foreach (Transform entry in scrollWheel.Content)
+			foreach (Transform entry in scrollWheel.Content.Cast<Transform>().ToList())
 				DestroyImmediate(entry.gameObject);
 
 			textEntries.Clear();
@@ -119,7 +119,7 @@ namespace PRIBEVIA
 			// An index with no entry gives null, and the else branch then clears the preview.
 			CurrentSelectedLetter = textEntries.Where(kvp => kvp.Value.Key == selected).FirstOrDefault().Key;
 
-			if (textEntries.ContainsKey(CurrentSelectedLetter))
+			if (CurrentSelectedLetter != null && textEntries.ContainsKey(CurrentSelectedLetter))
 				textEntries[CurrentSelectedLetter].Value.color = selectedColor;
 
 			if (CurrentSelectedLetter != null)

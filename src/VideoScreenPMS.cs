@@ -67,7 +67,7 @@ namespace PRIBEVIA
 
 		private void InitEntries()
 		{
-			foreach (Transform entry in scrollWheel.Content)
+			foreach (Transform entry in scrollWheel.Content.Cast<Transform>().ToList())
 				DestroyImmediate(entry.gameObject);
 
 			textEntries.Clear();
@@ -107,7 +107,7 @@ namespace PRIBEVIA
 			// An index with no entry gives null, and the preview is then cleared.
 			CurrentSelectedPMS = textEntries.Where(kvp => kvp.Value.Key == selected).FirstOrDefault().Key;
 
-			if (textEntries.ContainsKey(CurrentSelectedPMS))
+			if (CurrentSelectedPMS != null && textEntries.ContainsKey(CurrentSelectedPMS))
 				textEntries[CurrentSelectedPMS].Value.color = selectedColor;
 
 			if (CurrentSelectedPMS != null)

@@ -28,10 +28,10 @@ namespace PRIBEVIA.Tests
         public Shell Shell { get; }
         public List<string> Log { get; } = new List<string>();
 
-        private AppSession(string data, bool online, string scene)
+        private AppSession(string data, bool online, string scene, string server = null)
         {
             UnityEngine.Player.Reset();
-            Environment.SetEnvironmentVariable("STANDIN_HOSTS", online ? "https://content-server.example/=http://127.0.0.1:" + Server() + "/" : null);
+            Environment.SetEnvironmentVariable("STANDIN_HOSTS", online ? "https://content-server.example/=" + (server ?? "http://127.0.0.1:" + Server() + "/") : null);
             Data = data;
             Debug.Logged += Log.Add;
             try
@@ -72,9 +72,12 @@ namespace PRIBEVIA.Tests
             return new AppSession(data, true, "main");
         }
 
-        public static AppSession Start(string data, bool online, string scene = "main")
+        /// <summary>
+        /// server: another content server's URL in place of the stand-in's.
+        /// </summary>
+        public static AppSession Start(string data, bool online, string scene = "main", string server = null)
         {
-            return new AppSession(data, online, scene);
+            return new AppSession(data, online, scene, server);
         }
 
         /// <summary>

@@ -82,6 +82,18 @@ namespace PRIBEVIA.Tests
             Assert.True(app.Shown("MyListScreen"));
             Assert.Equal(new[] { ("hund", false) }, Stored("Schule"));
             Assert.Equal(new[] { "Hund", "+" }, Tiles(app));
+
+            app.Run("tap MyListScreen/Filters/All");
+            app.Run("tap MyListScreen/Entries/Grid/Content/Hund");
+            app.Run("tap VideoScreenSignLanguage/Back");
+            Assert.Equal(new[] { "Hund", "+" }, Tiles(app));
+
+            app.Run("tap MyListScreen/Back");
+            app.Run("tap VideoScreenSignLanguage/FooterPaused/AddToList");
+            app.Run("tap Lists/DeleteLists");
+            app.Run("tap Lists/Entries/Schule/Delete");
+            Assert.Empty(app.Cells("Lists/Entries"));
+            Assert.False(CoreData.Instance.GestureListsHandler.ListExists("Schule"));
         }
 
         [Fact]
@@ -185,7 +197,10 @@ namespace PRIBEVIA.Tests
             Assert.Equal("", PlayerPrefs.GetString("Schule"));
 
             Assert.Empty(handler.GetGestureList("Sport").gestureIDs);
-            Assert.False(handler.ListExists("Sport"));
+            handler.AddGestureToList("Sport", Sign("hund"), false);
+            GestureListHandler<GestureList> restarted = new GestureListHandler<GestureList>("lists");
+            restarted.AddGestureToList("Sport", Sign("katze"), false);
+            Assert.Equal(new[] { ("hund", false), ("katze", false) }, Stored(restarted, "Sport"));
         }
 
         [Fact]

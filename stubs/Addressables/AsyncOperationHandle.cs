@@ -18,6 +18,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 
         public bool IsDone => InternalOp.Poll();
 
+        public object Result => InternalOp.Result;
+
         public AsyncOperationStatus Status => InternalOp.Status;
 
         public float PercentComplete => InternalOp.PercentComplete;

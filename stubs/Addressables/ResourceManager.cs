@@ -95,6 +95,15 @@ namespace UnityEngine.ResourceManagement
             }
         }
 
+        /// <summary>
+        /// Drops every operation, as a new process starts without any.
+        /// </summary>
+        internal void Forget()
+        {
+            m_AssetOperationCache.Clear();
+            running.Clear();
+        }
+
         internal void OperationDone(AsyncOperationBase op)
         {
             running.Remove(op);

@@ -61,6 +61,7 @@ namespace UnityEngine
             sceneObjects.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
+            AddressableAssets.Addressables.ResourceManager.Forget();
         }
 
         /// <summary>
