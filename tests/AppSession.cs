@@ -130,10 +130,7 @@ namespace PRIBEVIA.Tests
         {
             if (server == null)
             {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                port = FreePort();
                 string content = Path.Combine(RepositoryRoot(), "stubs", "content");
                 server = Process.Start(new ProcessStartInfo("python3", $"-m http.server --bind 127.0.0.1 {port} --directory \"{content}\"")
                 {
@@ -155,6 +152,18 @@ namespace PRIBEVIA.Tests
                 }
             }
             return port;
+        }
+
+        /// <summary>
+        /// A port on this machine that nothing listens on.
+        /// </summary>
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return free;
         }
 
         private static string RepositoryRoot()

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Xunit;
@@ -16,11 +15,8 @@ namespace PRIBEVIA.Tests
         /// </summary>
         private static HttpListener ForbiddingServer(string version)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
             HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/");
-            probe.Stop();
+            listener.Prefixes.Add("http://127.0.0.1:" + AppSession.FreePort() + "/");
             listener.Start();
             Task.Run(() =>
             {
